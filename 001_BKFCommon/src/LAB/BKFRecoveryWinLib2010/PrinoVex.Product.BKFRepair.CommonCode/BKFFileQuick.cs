@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Text;
-using PrinoVex.Product.BKFRepair.Microsoft;
 
 namespace PrinoVex.Product.BKFRepair
 {

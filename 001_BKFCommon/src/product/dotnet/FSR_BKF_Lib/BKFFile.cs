@@ -615,7 +615,7 @@ namespace PrinoVex.Product.BKFRepair
 			bool initialVolumeTypeFound = false;
 			int list_iterator = 0;
 			mStream.BaseStream.Seek(0,SeekOrigin.Begin);
-			while(TotalDone< TotalSize)
+			while(TotalDone< TotalSize && mStream.BaseStream.Position < mStream.BaseStream.Length)
 			{
 				byte[] arr=null;
 				long subtractLength=1048576;
