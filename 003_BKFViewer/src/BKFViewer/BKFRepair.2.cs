@@ -385,7 +385,6 @@ namespace PrinoVex.Product.BKFRepair
         #endregion
 
         #region IsNodesChecked
-        bool m_CheckedFlag = false;
         [ MethodImpl( MethodImplOptions.NoInlining )]
         private bool IsNodesChecked(TreeNode p_Node)
         {

@@ -10,11 +10,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using log4net;
-using SysFramework.Logging;
-using SysFramework.Utility;
 using PrinoVex.Gadgets;
 using PrinoVex.Product.BKFRepair.Properties;
-using PrinoVex.UIFramework;
 using PrinoVex.Zip;
 using PrinoVex.Product.BKFRepair;
 

@@ -215,9 +215,9 @@ namespace PrinoVex.Zip
             {
                 ZipFileEntry zipEntry = null;
                 f_TotalDone = (ulong)(zipFile.Length * rangeFrom / 100);
-                @global.total_Length = (ulong)(zipFile.Length * rangeTo / 100);
+                GlobalData.total_Length = (ulong)(zipFile.Length * rangeTo / 100);
                 zipFile.Seek((long)f_TotalDone, SeekOrigin.Begin);
-                while (f_TotalDone < @global.total_Length)
+                while (f_TotalDone < GlobalData.total_Length)
                 {
                     if (StopLoading)
                     {
@@ -226,7 +226,7 @@ namespace PrinoVex.Zip
 
                     zipEntry = readZipFileEntryInRang(zipFile, zipFileReader);
 
-                    if (zipEntry != null && @global.DataFlag != true)
+                    if (zipEntry != null && GlobalData.DataFlag != true)
                     {
                         if (!zipEntry.FileName.Contains(@"\"))
                         {
@@ -246,17 +246,17 @@ namespace PrinoVex.Zip
                         break;
                     }
                     f_TotalDone = (ulong)zipFile.Position;
-                    float ratio = (float)zipFile.Position / (float)@global.total_Length;
+                    float ratio = (float)zipFile.Position / (float)GlobalData.total_Length;
                     float percentDone = ratio * 100;
 
                     if (PercentDone != null || percentDone <= 100)
-                        PercentDone((int)percentDone, f_TotalDone, @global.total_Length);
+                        PercentDone((int)percentDone, f_TotalDone, GlobalData.total_Length);
 
                     FileCount(FileCnt);
 
                 }
-                f_TotalDone = @global.total_Length;
-                PercentDone(100, f_TotalDone, @global.total_Length);
+                f_TotalDone = GlobalData.total_Length;
+                PercentDone(100, f_TotalDone, GlobalData.total_Length);
             }
             catch (Exception e)
             {
@@ -283,7 +283,7 @@ namespace PrinoVex.Zip
 
                 if (FirstTime && firstByte == 0x8074B50)
                 {
-                    @global.DataFlag = false;
+                    GlobalData.DataFlag = false;
                     FirstTime = false;
                     Int32 secondByte = zipFileReader.ReadInt32();
                     if (secondByte == 67324752)
@@ -301,7 +301,7 @@ namespace PrinoVex.Zip
 
                 if (firstByte == 0x4034B50)
                 {
-                    @global.DataFlag = false;
+                    GlobalData.DataFlag = false;
                     FirstTime = false;
                     zipEntry = new ZipFileEntry();
 
@@ -340,14 +340,14 @@ namespace PrinoVex.Zip
             ZipFileEntry zipEntry = null;
             BinaryReader zipReader = null;
 
-            @global.DataFlag = true;
+            GlobalData.DataFlag = true;
 
             zipEntry = new ZipFileEntry();
             zipReader = new BinaryReader(zipFile);
             try
             {
                 UInt32 firstByte = zipReader.ReadUInt32();
-                while (f_TotalDone < @global.total_Length)
+                while (f_TotalDone < GlobalData.total_Length)
                 {
                     if (StopLoading)
                     {
@@ -379,10 +379,10 @@ namespace PrinoVex.Zip
                     }
                     firstByte = zipReader.ReadUInt32();
                     f_TotalDone = (ulong)zipFile.Position;
-                    float ratio = (float)zipFile.Position / (float)@global.total_Length;
+                    float ratio = (float)zipFile.Position / (float)GlobalData.total_Length;
                     float percentDone = ratio * 100;
                     if (PercentDone != null || percentDone <= 100)
-                        PercentDone((int)percentDone, f_TotalDone, @global.total_Length);
+                        PercentDone((int)percentDone, f_TotalDone, GlobalData.total_Length);
                     FileCount(FileCnt);
                 }
             }
@@ -420,7 +420,7 @@ namespace PrinoVex.Zip
 
                     Int32 firstByte = zipFileReader.ReadInt32();
 
-                    if (firstByte != 0x2014B50 && !@global.DataFlag)
+                    if (firstByte != 0x2014B50 && !GlobalData.DataFlag)
                     {
                         //If it is corrupted, we have to scan the zip archive file
                         //from one file code to another file code to see if the data
@@ -581,7 +581,7 @@ namespace PrinoVex.Zip
 
                     zipEntry = readZipFileEntry(zipFile, zipFileReader);
 
-                    if (zipEntry != null && @global.DataFlag != true)
+                    if (zipEntry != null && GlobalData.DataFlag != true)
                     {
 
                         if (!zipEntry.FileName.Contains(@"\"))
@@ -792,7 +792,7 @@ namespace PrinoVex.Zip
                 UInt32 firstByte = zipFileReader.ReadUInt32();
                 if (FirstTime && firstByte == 0x8074B50)
                 {
-                    @global.DataFlag = false;
+                    GlobalData.DataFlag = false;
                     FirstTime = false;
                     Int32 secondByte = zipFileReader.ReadInt32();
                     if (secondByte == 67324752)
@@ -810,7 +810,7 @@ namespace PrinoVex.Zip
 
                 if (firstByte == 0x4034B50)
                 {
-                    @global.DataFlag = false;
+                    GlobalData.DataFlag = false;
                     FirstTime = false;
                     zipEntry = new ZipFileEntry();
 
@@ -851,7 +851,7 @@ namespace PrinoVex.Zip
                 ZipFileEntry zipEntry = null;
                 BinaryReader zipReader = null;
 
-                @global.DataFlag = true;
+                GlobalData.DataFlag = true;
 
                 zipEntry = new ZipFileEntry();
                 zipReader = new BinaryReader(zipFile);

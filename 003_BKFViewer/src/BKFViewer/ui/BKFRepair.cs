@@ -14,9 +14,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using PrinoVex.Zip;
 using SysFramework.Tools;
-using SysFramework.License;
-using HITS.Win.CommonCtrlSkins;
-using PrinoVex.Classes;
 
 namespace PrinoVex.Product.BKFRepair
 {
@@ -463,7 +460,7 @@ namespace PrinoVex.Product.BKFRepair
 
                     if (p_actCode == "101")
                     {
-                        SysUtil.ShowAlert("PrinoVex BKF Viewer", "License activated successfully.");
+                        PrinoVex.Gadgets.Util.ShowAlert("PrinoVex BKF Viewer", "License activated successfully.");
                     }
                     else if (p_actCode == "100")
                     {
@@ -475,7 +472,7 @@ namespace PrinoVex.Product.BKFRepair
                 }
                 else
                 {
-                    SysUtil.ShowAlert("PrinoVex BKF Viewer", "Error occurs while license validation.", Choice.OK, IconType.ERROR);
+                    PrinoVex.Gadgets.Util.ShowAlert("PrinoVex BKF Viewer", "Error occurs while license validation.");
                     Close();
                 }
             }

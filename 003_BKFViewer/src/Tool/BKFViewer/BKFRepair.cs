@@ -1,7 +1,5 @@
 namespace PrinoVex.Product.BKFRepair
 {
-    using DotDecipher.IMapFileFormats;
-    using SysFramework.Session;
     using PrinoVex;
     using PrinoVex.Gadgets;
     using PrinoVex.Zip;
@@ -38,7 +36,7 @@ namespace PrinoVex.Product.BKFRepair
 						this.SelectedItem.Remove(this.FileGridView[2, e.RowIndex].Value.ToString());
 					}
 				}
-                if (e.ColumnIndex != 0 || DotDecipher.BKF.GlobalData.ExtractFlag) this.FileGridView[e.ColumnIndex, e.RowIndex].ReadOnly = true;
+                if (e.ColumnIndex != 0 || GlobalData.ExtractFlag) this.FileGridView[e.ColumnIndex, e.RowIndex].ReadOnly = true;
 				string CurrentDir = Assembly.GetExecutingAssembly().Location;
 				CurrentDir = Path.GetDirectoryName(CurrentDir);
 				Application.DoEvents();
@@ -51,7 +49,7 @@ namespace PrinoVex.Product.BKFRepair
 				{
 					ListDictionary GridTable = null;
 					this.AddFileTypes(out GridTable);
-					DotDecipher.BKF.GlobalData.m_FileFirstEntry = 0;
+					GlobalData.m_FileFirstEntry = 0;
 					string FileName = this.FileGridView.SelectedRows[0].Cells["FileName"].Value as string;
 
 					if (GridTable.Contains(Path.GetExtension(FileName).ToUpper()))
@@ -64,7 +62,7 @@ namespace PrinoVex.Product.BKFRepair
 						{
                             TapesSection file = null;
 
-                            if (DotDecipher.BKF.GlobalData.SearchFlag)
+                            if (GlobalData.SearchFlag)
                             {
                                 DataRow row1 = fileRows[e.RowIndex];
                                 file = (TapesSection)row1[5];
@@ -93,7 +91,7 @@ namespace PrinoVex.Product.BKFRepair
 
 							SourcePath = SourcePath + "\\" + file.Name;
 
-							if (DotDecipher.BKF.GlobalData.CompressedBytes < DotDecipher.BKF.GlobalData.UnCompressedBytes)
+							if (GlobalData.CompressedBytes < GlobalData.UnCompressedBytes)
 							{
 								try
 								{
@@ -102,7 +100,7 @@ namespace PrinoVex.Product.BKFRepair
 
 									// read the content
 									source = new FileStream(SourcePath, FileMode.Open, FileAccess.ReadWrite);
-									byte[] oldContent = new byte[(long)DotDecipher.BKF.GlobalData.CompressedBytes];
+									byte[] oldContent = new byte[(long)GlobalData.CompressedBytes];
 									source.Read(oldContent, 0, (int)source.Length);
 									source.Flush();
 									source.Close();
@@ -110,11 +108,11 @@ namespace PrinoVex.Product.BKFRepair
 
 									// write the decompressed content
 									source = new FileStream(SourcePath, FileMode.Create, FileAccess.ReadWrite);
-									byte[] DecompContent = objLZS.LZSDecompress(oldContent, (int)DotDecipher.BKF.GlobalData.UnCompressedBytes);
+									byte[] DecompContent = objLZS.LZSDecompress(oldContent, (int)GlobalData.UnCompressedBytes);
 									source.Write(DecompContent, 0, DecompContent.Length);
 									source.Close();
-									DotDecipher.BKF.GlobalData.CompressedBytes = 0;
-									DotDecipher.BKF.GlobalData.UnCompressedBytes = 0;
+									GlobalData.CompressedBytes = 0;
+									GlobalData.UnCompressedBytes = 0;
 								}
 								catch (Exception ex)
 								{
@@ -122,8 +120,8 @@ namespace PrinoVex.Product.BKFRepair
 								}
 							}
 
-							DotDecipher.BKF.GlobalData.CompressedBytes = 0;
-							DotDecipher.BKF.GlobalData.UnCompressedBytes = 0;
+							GlobalData.CompressedBytes = 0;
+							GlobalData.UnCompressedBytes = 0;
 							FileBrowser.Navigate(SourcePath);
 							FileName = null;
                             TempPath = SourcePath;
@@ -150,7 +148,7 @@ namespace PrinoVex.Product.BKFRepair
 				{
 					if (e.ColumnIndex == 0 && e.RowIndex >= 0)
 					{
-						if (!DotDecipher.BKF.GlobalData.ExtractFlag) this.FileGridView[e.ColumnIndex, e.RowIndex].ReadOnly = false;
+						if (!GlobalData.ExtractFlag) this.FileGridView[e.ColumnIndex, e.RowIndex].ReadOnly = false;
 
 						if (m_DataGridFlag)
 						{
@@ -167,7 +165,7 @@ namespace PrinoVex.Product.BKFRepair
 							bool isChecked = (bool)this.FileGridView[0, e.RowIndex].Value;
 
 							// keep the main table in step with the search results
-							if (DotDecipher.BKF.GlobalData.SearchFlag)
+							if (GlobalData.SearchFlag)
 							{
 								row = fileRows[e.RowIndex];
 								foreach (DataRow tableRow in FileTable.Rows)
@@ -182,7 +180,7 @@ namespace PrinoVex.Product.BKFRepair
 							if (isChecked)
 							{
 								this.FileGridView[0, e.RowIndex].Value = false;
-								if (DotDecipher.BKF.GlobalData.SearchFlag)
+								if (GlobalData.SearchFlag)
 								{
 									TapesSection section = (TapesSection)row[5];
 									if (this.selectedFiles.ContainsValue(section))
@@ -206,7 +204,7 @@ namespace PrinoVex.Product.BKFRepair
 							{
 								this.FileGridView[0, e.RowIndex].Value = true;
 								TapesSection section = null;
-								if (DotDecipher.BKF.GlobalData.SearchFlag)
+								if (GlobalData.SearchFlag)
 								{
 									section = (TapesSection)row[5];
 								}
@@ -324,13 +322,6 @@ namespace PrinoVex.Product.BKFRepair
             {
                 m_objLogFile.Error("ZipFileView()", ex);
             }
-        }
-
-        private static bool IsInsideFolder(string folder, string candidate)
-        {
-            string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string full = Path.GetFullPath(candidate);
-            return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

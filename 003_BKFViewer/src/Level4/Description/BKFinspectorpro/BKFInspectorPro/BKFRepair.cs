@@ -1,11 +1,9 @@
-using BKPSDKLib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using PrinoVex.licences;
 using System.Runtime.CompilerServices;
 using log4net;
 using log4net.Config;

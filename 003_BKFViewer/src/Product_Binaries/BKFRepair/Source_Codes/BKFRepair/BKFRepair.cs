@@ -6,13 +6,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using SysFramework.Logger;
-using SysFramework.UI;
-using PrinoVex.BKF.BKFWriter.PrinoVex.Backup;
-using PrinoVex.BKF.PrinoVex.BKF;
-using PrinoVex.BKF.PrinoVex.Fat;
 using PrinoVex.Product.BKFRepair.Properties;
-using PrinoVex.UI.BKFRepair;
 
 namespace PrinoVex.Product.BKFRepair
 {
