@@ -60,7 +60,7 @@ namespace PrinoVex.Product.BKFRepair
             Control[] rows =
             {
                 SelectedPath, sysLabelPath, SourceFile, SourceValue, ExtractCnt, ExtractValue,
-                FileScannned, null, sysLabelbackupFound, BackupFound, sysLabelDirecoriesFound, DirectoriesFound,
+                null, FileScannned, sysLabelbackupFound, BackupFound, sysLabelDirecoriesFound, DirectoriesFound,
                 sysLabelFilesFound, FilesFound, sysLabelPercent, ScanProgress, sysLabelBytesRead, sysLabelScanStatus,
                 null, sysButtonStop,
             };

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PrinoVex.Product.BKFRepair;
+using Xunit;
+
+namespace BKFViewer.Tests
+{
+    /// <summary>The main window as Program creates it, under Xvfb. Modal dialogs are answered by a timer.</summary>
+    public class ViewerTests : IDisposable
+    {
+        readonly BKFRepair form = new BKFRepair();
+        readonly List<string> dialogs = new List<string>();
+        readonly Timer answer = new Timer { Interval = 100 };
+        DialogResult reply = DialogResult.Yes;
+
+        public ViewerTests()
+        {
+            GlobalData.StopProcessing = false;
+            // answers each modal dialog (message boxes, Scan Option) and records its title
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                    if (open != form && open.Modal)
+                    {
+                        dialogs.Add(open.Text + ": " + string.Join(" ", open.Controls.Cast<Control>().Select(c => c.Text)));
+                        open.DialogResult = open is ScanOption ? DialogResult.Cancel : reply;
+                    }
+            };
+            answer.Start();
+        }
+
+        public void Dispose()
+        {
+            answer.Stop();
+            form.Dispose();
+        }
+
+        T Field<T>(string name)
+        {
+            return (T)typeof(BKFRepair).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        void Call(string name, params object[] args)
+        {
+            typeof(BKFRepair).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        [Fact]
+        public void Start_OpensTheFreeViewer_ThenTheScanOptionDialog()
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.Equal("PrinoVex BKF Viewer - FREEWARE", form.Text);
+            Assert.Contains("Scan Option", dialogs.FirstOrDefault() ?? "");
+            MenuStrip menu = Field<MenuStrip>("Menu_MainBKFManager");
+            Assert.Equal(new[] { "Action", "Help" }, menu.Items.Cast<ToolStripItem>().Select(i => i.Text).Take(2));
+            Assert.Equal(DockStyle.Top, menu.Dock);
+            Assert.Equal(DockStyle.Top, Field<Panel>("panel1").Dock);
+            Assert.Equal(DockStyle.Left, Field<GroupBox>("GroupBox_Explore").Dock);
+            Assert.Equal(DockStyle.Fill, Field<SplitContainer>("splitContainer1").Dock);
+            Assert.Equal(DockStyle.Bottom, Field<Panel>("statusPanel").Dock);
+            Assert.True(Field<ToolStripButton>("menu_detailedLoad").Enabled);
+        }
+
+        [Fact]
+        public void QuickScan_FillsTheTree_AndSelectingAFolderListsItsFiles()
+        {
+            string path = MtfWriter.Sample().Save(Path.Combine(Path.GetTempPath(), "viewer-" + Guid.NewGuid().ToString("N") + ".bkf"));
+            // what Scan Option's OK sets for QUICK, then the handler it leads to
+            typeof(BKFRepair).GetField("m_BkfFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
+            Call("readBKFFile");
+            TreeView tree = Field<TreeView>("tvBackupFolderHierarchy");
+            TreeNode root = tree.Nodes[0];
+            Assert.Equal(Path.GetFileName(path), root.Text);
+            Assert.Equal(new[] { "Set::0  12/10/2026 at 13:45", "Set::1  12/10/2026 at 13:45" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            TreeNode volume = root.Nodes[0].Nodes[0];
+            Assert.Equal("(C:)", volume.Text);
+            Assert.Equal("Sub", volume.Nodes[0].Nodes[0].Text);
+            ScanProgressForm progress = Application.OpenForms.OfType<ScanProgressForm>().Last();
+            Assert.Equal("File Loaded Successfully.", progress.sysLabelScanStatus.Text);
+            Assert.Equal("4", progress.FilesFound.Text);
+
+            tree.SelectedNode = volume.Nodes[0];
+            DataGridView grid = Field<DataGridView>("FileGridView");
+            Assert.Equal(new[] { "a.txt", "b.bin" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["FileName"].Value));
+            Assert.Equal(3000L, grid.Rows[1].Cells["FileSize"].Value);
+            Assert.Equal(MtfWriter.Modified, grid.Rows[1].Cells["LastModifiedOn"].Value);
+            File.Delete(path);
+        }
+    }
+}
