@@ -66,13 +66,19 @@ namespace BKFViewer.Tests
             Assert.True(Field<ToolStripButton>("menu_detailedLoad").Enabled);
         }
 
+        // what Scan Option's OK sets for QUICK, then the handler it leads to
+        string Load()
+        {
+            string path = MtfWriter.Sample().Save(Path.Combine(Path.GetTempPath(), "viewer-" + Guid.NewGuid().ToString("N") + ".bkf"));
+            typeof(BKFRepair).GetField("m_BkfFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
+            Call("readBKFFile");
+            return path;
+        }
+
         [Fact]
         public void QuickScan_FillsTheTree_AndSelectingAFolderListsItsFiles()
         {
-            string path = MtfWriter.Sample().Save(Path.Combine(Path.GetTempPath(), "viewer-" + Guid.NewGuid().ToString("N") + ".bkf"));
-            // what Scan Option's OK sets for QUICK, then the handler it leads to
-            typeof(BKFRepair).GetField("m_BkfFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
-            Call("readBKFFile");
+            string path = Load();
             TreeView tree = Field<TreeView>("tvBackupFolderHierarchy");
             TreeNode root = tree.Nodes[0];
             Assert.Equal(Path.GetFileName(path), root.Text);
@@ -90,6 +96,55 @@ namespace BKFViewer.Tests
             Assert.Equal(3000L, grid.Rows[1].Cells["FileSize"].Value);
             Assert.Equal(MtfWriter.Modified, grid.Rows[1].Cells["LastModifiedOn"].Value);
             File.Delete(path);
+        }
+
+        [Fact]
+        public void Search_ListsTheMatchingFiles_OrSaysNoneMatched()
+        {
+            Load();
+            ToolStripTextBox search = Field<ToolStripTextBox>("txtSearch");
+            search.Text = "b.b";
+            Call("btnSearch_Click", null, EventArgs.Empty);
+            Assert.Equal("Search Results (1)", Field<GroupBox>("GroupBox_FileView").Text);
+            Assert.Equal("b.bin", Field<DataGridView>("FileGridView").Rows[0].Cells["FileName"].Value);
+            search.Text = "nothing";
+            Call("btnSearch_Click", null, EventArgs.Empty);
+            Assert.Equal("No files matched the given criteria", Field<Label>("lblPath").Text);
+        }
+
+        [Fact]
+        public void Close_AsksThenEmptiesTheTreeAndGivesLoadBack()
+        {
+            Load();
+            Call("menuClose_Click", null, EventArgs.Empty);
+            Assert.Equal("PrinoVex BKF Viewer: Yes No", dialogs.Last());
+            Assert.Empty(Field<TreeView>("tvBackupFolderHierarchy").Nodes);
+            Assert.Null(Field<DataGridView>("FileGridView").DataSource);
+            Assert.True(Field<ToolStripMenuItem>("MenuItem_Load").Enabled);
+        }
+
+        [Fact]
+        public void VisitWebsite_StartsTheBrowserWithTheProductAddress()
+        {
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("BROWSER_LOG", log);
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath("../../../../../stubs/browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Call("visitWebsite_Click", null, EventArgs.Empty);
+            for (int i = 0; i < 50 && new FileInfo(log).Length == 0; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(PrinoVex.Product.BKFRepair.Message.WEBSITE, File.ReadAllText(log).Trim());
+        }
+
+        [Fact]
+        public void Exit_AsksForConfirmation_AndStaysOpenOnNo()
+        {
+            form.Show();
+            reply = DialogResult.No;
+            form.Close();
+            Assert.Equal("PrinoVex BKF Viewer: Yes No", dialogs.Last());
+            Assert.True(form.Visible);
+            reply = DialogResult.Yes;
+            form.Close();
+            Assert.False(form.Visible);
         }
     }
 }
