@@ -20,6 +20,8 @@ namespace BKFViewer.Tests
         public ViewerTests()
         {
             GlobalData.StopProcessing = false;
+            // the grid's header check box is made once a process (static checkCnt): once a form here
+            typeof(BKFRepair).GetField("checkCnt", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             // answers each modal dialog (message boxes, Scan Option) and records its title
             answer.Tick += (s, e) =>
             {
@@ -96,6 +98,47 @@ namespace BKFViewer.Tests
             Assert.Equal(3000L, grid.Rows[1].Cells["FileSize"].Value);
             Assert.Equal(MtfWriter.Modified, grid.Rows[1].Cells["LastModifiedOn"].Value);
             File.Delete(path);
+        }
+
+        void Set(string name, object value)
+        {
+            typeof(BKFRepair).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, value);
+        }
+
+        [Fact]
+        public void DeepScan_FillsTheTreeOfEverySet()
+        {
+            Set("QuickLoad", false);
+            Load();
+            TreeNode root = Field<TreeView>("tvBackupFolderHierarchy").Nodes[0];
+            Assert.Equal(new[] { "(C:)", "(D:)" }, root.Nodes.Cast<TreeNode>().Select(n => n.Nodes[0].Text));
+            Assert.Equal("Scan Completed", Application.OpenForms.OfType<ScanProgressForm>().Last().sysLabelScanStatus.Text);
+        }
+
+        [Fact]
+        public void RangeScan_ReadsOnlyThePartInTheRange()
+        {
+            Set("rangeFrom", 60);
+            Set("rangeTo", 100);
+            string path = MtfWriter.Sample().Save(Path.Combine(Path.GetTempPath(), "range-" + Guid.NewGuid().ToString("N") + ".bkf"));
+            Set("m_BkfFileName", path);
+            Call("readBKFFileForRangeBased");
+            TreeNode set = Field<TreeView>("tvBackupFolderHierarchy").Nodes[0].Nodes.Cast<TreeNode>().Single();
+            Assert.Equal("(D:)", set.Nodes[0].Text);
+            Assert.Equal("Pics", set.Nodes[0].Nodes[0].Text);
+        }
+
+        [Fact]
+        public void Preview_ExtractsTheFile_DecodingItsLzsData()
+        {
+            Load();
+            TreeView tree = Field<TreeView>("tvBackupFolderHierarchy");
+            tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0].Nodes[0];
+            DataGridView grid = Field<DataGridView>("FileGridView");
+            grid.Rows[0].Selected = true;
+            Call("FileGridView_CellClick", grid, new DataGridViewCellEventArgs(2, 0));
+            string preview = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/TempFolder/BRASATRO/c.txt";
+            Assert.Equal(MtfWriter.Text, File.ReadAllText(preview));
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace PrinoVex.Product.BKFRepair
                 FileTable.Rows.Clear();
                 VolumeCount = -1;
 
-                openBackUpFile(fileName, bkfRootNode, true);
+                openBackUpFile(fileName, bkfRootNode, QuickLoad);
                 bkfRootNode.Expand();
             }
             catch (Exception ex)
