@@ -16,6 +16,7 @@ namespace BKFViewer.Tests
         readonly List<string> dialogs = new List<string>();
         readonly Timer answer = new Timer { Interval = 100 };
         DialogResult reply = DialogResult.Yes;
+        bool pressStop;
 
         public ViewerTests()
         {
@@ -30,6 +31,13 @@ namespace BKFViewer.Tests
                     {
                         dialogs.Add(open.Text + ": " + string.Join(" ", open.Controls.Cast<Control>().Select(c => c.Text)));
                         open.DialogResult = open is ScanOption ? DialogResult.Cancel : reply;
+                    }
+                // the progress form's Stop, pressed once while a scan runs
+                foreach (ScanProgressForm progress in Application.OpenForms.OfType<ScanProgressForm>().ToArray())
+                    if (pressStop && progress.sysButtonStop.Text == "Stop")
+                    {
+                        pressStop = false;
+                        progress.BeginInvoke(new Action(progress.sysButtonStop.PerformClick));
                     }
             };
             answer.Start();
@@ -167,14 +175,65 @@ namespace BKFViewer.Tests
         }
 
         [Fact]
-        public void VisitWebsite_StartsTheBrowserWithTheProductAddress()
+        public void AboutAndHelpLinks_ShowTheAboutBox_AndStartTheBrowserWithTheMessageAddresses()
         {
+            Call("aboutToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.StartsWith("About PrinoVex BKF Viewer: PrinoVex BKF Viewer\nVersion 1.0", dialogs.Last());
             string log = Path.GetTempFileName();
             Environment.SetEnvironmentVariable("BROWSER_LOG", log);
             Environment.SetEnvironmentVariable("PATH", Path.GetFullPath("../../../../../stubs/browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
-            Call("visitWebsite_Click", null, EventArgs.Empty);
-            for (int i = 0; i < 50 && new FileInfo(log).Length == 0; i++) System.Threading.Thread.Sleep(100);
-            Assert.Equal(PrinoVex.Product.BKFRepair.Message.WEBSITE, File.ReadAllText(log).Trim());
+            foreach (string handler in new[] { "tutorialsToolStripMenuItem_Click", "visitWebsite_Click", "MenuStrip_Buy_Click" })
+            {
+                int lines = File.ReadAllLines(log).Length;
+                Call(handler, null, EventArgs.Empty);
+                for (int i = 0; i < 50 && File.ReadAllLines(log).Length == lines; i++) System.Threading.Thread.Sleep(100);
+            }
+            Assert.Equal(new[] { "http://docs.example/bkf-viewer/", PrinoVex.Product.BKFRepair.Message.WEBSITE, PrinoVex.Product.BKFRepair.Message.ONLINEBUYSITE },
+                File.ReadAllLines(log));
+        }
+
+        [Fact]
+        public void CheckBoxes_TheHeaderChecksEveryRow_AndAFolderChecksItsChildren()
+        {
+            Load();
+            TreeView tree = Field<TreeView>("tvBackupFolderHierarchy");
+            TreeNode docs = tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0];
+            tree.SelectedNode = docs;
+            Field<CheckBox>("m_CheckboxHeader").Checked = true;
+            DataGridView grid = Field<DataGridView>("FileGridView");
+            Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(true, r.Cells["check"].Value));
+            Assert.Equal(new[] { "a.txt", "b.bin" }, Field<Dictionary<int, TapesSection>>("selectedFiles").Values.Select(f => f.Name));
+            docs.Checked = true;
+            Assert.True(docs.Nodes[0].Checked);
+        }
+
+        [Fact]
+        public void Extract_InTheFreeViewer_DoesNothing()
+        {
+            Load();
+            Call("extractSelectedtoolStrip_Click", null, EventArgs.Empty);
+            Assert.Null(Field<string>("OperationMode") == "SAVE" ? "extracting" : null);
+            Assert.Empty(dialogs);
+        }
+
+        [Fact]
+        public void Stop_DuringAScan_AbortsItAfterYes()
+        {
+            MtfWriter w = new MtfWriter();
+            w.Tape("Media created 12/10/2026 at 13:45");
+            w.Filemark();
+            w.Set(1, "Big", "alice");
+            w.Volume("C:");
+            w.Folder("Many");
+            for (int i = 0; i < 3000; i++) w.File("f" + i + ".txt", new byte[] { 1 });
+            string path = w.Save(Path.Combine(Path.GetTempPath(), "big-" + Guid.NewGuid().ToString("N") + ".bkf"));
+            Set("m_BkfFileName", path);
+            pressStop = true;
+            Call("readBKFFile");
+            Assert.Equal("PrinoVex BKF Viewer: Yes No", dialogs.Single());
+            Assert.Equal("Scan Aborted by User", Application.OpenForms.OfType<ScanProgressForm>().Last().sysLabelScanStatus.Text);
+            Assert.InRange(Field<System.Data.DataTable>("FileTable").Rows.Count, 0, 2999);
+            File.Delete(path);
         }
 
         [Fact]
