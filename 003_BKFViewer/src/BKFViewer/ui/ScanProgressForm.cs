@@ -72,7 +72,8 @@ namespace PrinoVex.Product.BKFRepair
                 rows[i + 1].Dock = DockStyle.Fill;
                 table.Controls.Add(rows[i + 1], 1, i / 2);
             }
-            sysButtonStop.Dock = DockStyle.Right;
+            sysButtonStop.Dock = DockStyle.None;
+            sysButtonStop.Anchor = AnchorStyles.Right;
             Controls.Add(table);
         }
 
