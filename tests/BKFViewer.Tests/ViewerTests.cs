@@ -54,6 +54,11 @@ namespace BKFViewer.Tests
             return (T)typeof(BKFRepair).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
+        void Set(string name, object value)
+        {
+            typeof(BKFRepair).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, value);
+        }
+
         void Call(string name, params object[] args)
         {
             typeof(BKFRepair).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
@@ -80,7 +85,7 @@ namespace BKFViewer.Tests
         string Load()
         {
             string path = MtfWriter.Sample().Save(Path.Combine(Path.GetTempPath(), "viewer-" + Guid.NewGuid().ToString("N") + ".bkf"));
-            typeof(BKFRepair).GetField("m_BkfFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
+            Set("m_BkfFileName", path);
             Call("readBKFFile");
             return path;
         }
@@ -106,11 +111,6 @@ namespace BKFViewer.Tests
             Assert.Equal(3000L, grid.Rows[1].Cells["FileSize"].Value);
             Assert.Equal(MtfWriter.Modified, grid.Rows[1].Cells["LastModifiedOn"].Value);
             File.Delete(path);
-        }
-
-        void Set(string name, object value)
-        {
-            typeof(BKFRepair).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, value);
         }
 
         [Fact]
