@@ -152,8 +152,14 @@ namespace BKFViewer.Tests
         [Fact]
         public void Search_ListsTheMatchingFiles_OrSaysNoneMatched()
         {
+            form.Show();
             Load();
             ToolStripTextBox search = Field<ToolStripTextBox>("txtSearch");
+            // the box can be reached on the shown form: wide enough, inside the toolbar, and a click clears its prompt
+            Assert.InRange(search.TextBox.Width, 50, search.Owner.Width);
+            Assert.True(search.Owner.ClientRectangle.Contains(search.Bounds), search.Bounds.ToString());
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(search.TextBox, new object[] { EventArgs.Empty });
+            Assert.Equal("", search.Text);
             search.Text = "b.b";
             Call("btnSearch_Click", null, EventArgs.Empty);
             Assert.Equal("Search Results (1)", Field<GroupBox>("GroupBox_FileView").Text);

@@ -667,6 +667,8 @@ namespace PrinoVex.Product.BKFRepair
             MenuItem_ViewWebsite.Text = Properties.Resources.BACKUP_MENU_VISIT_WEBSITE;
             MenuItem_Load.Text = Properties.Resources.BACKUP_MENU_LOAD;
             txtSearch.Text = Properties.Resources.BACKUP_MESSAGE_SEARCH;
+            txtSearch.Size = new Size(160, 25); // set once the toolbar is laid out: under Mono an earlier size is lost
+            txtSearch.TextBox.Click += new EventHandler(txtSearch_Click); // Mono's ToolStripTextBox does not pass its box's Click on
             actionMenu.Text = Properties.Resources.BACKUP_FILEMENU_ACTIONS;
             aboutMenu.Text = Properties.Resources.BACKUP_FILEMENU_ABOUT;
             //Button Initialization.
