@@ -72,11 +72,11 @@ namespace BKFViewer.Tests
             Write("VOLB", b, 0);
         }
 
-        /// <summary>A folder: path components separated by '\', kept in the name or in a PNAM stream.</summary>
+        /// <summary>A folder: path components separated by '\', kept in the name or in a PNAM stream (empty if path is null).</summary>
         public void Folder(string path, bool inStream = false)
         {
             Block b = NewBlock(84);
-            string name = path.Replace('\\', '\0') + "\0";
+            string name = path == null ? "" : path.Replace('\\', '\0') + "\0";
             if (inStream)
             {
                 b.U32(52, 0x20000);
@@ -126,6 +126,9 @@ namespace BKFViewer.Tests
             Write("ESET", b, 0);
             Filemark();
         }
+
+        /// <summary>A DBLK of the given type with no fields of its own.</summary>
+        public void Bare(string type) { Write(type, NewBlock(52), 0); }
 
         public byte[] ToArray() { return file.ToArray(); }
 

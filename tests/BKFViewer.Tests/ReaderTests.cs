@@ -89,6 +89,20 @@ namespace BKFViewer.Tests
         }
 
         [Fact]
+        public void ReadBKFFileDeepScan_OnABlockItCannotHandle_KeepsWhatCameBefore()
+        {
+            MtfWriter w = new MtfWriter();
+            w.Tape("Media created 12/10/2026 at 13:45");
+            w.Filemark();
+            w.Set(1, "Daily", "alice");
+            w.Volume("C:");
+            w.Folder(null, inStream: true);
+            w.EndSet(1);
+            TapesSection root = Open(w.Save(Path.Combine(dir, "damaged.bkf"))).ReadBKFFileDeepScan();
+            Assert.Equal("C: ", root.Children.Single().Children.Single().Name);
+        }
+
+        [Fact]
         public void ReadPartialBKFFile_ReadsOnlyTheRange()
         {
             MtfWriter w = MtfWriter.Sample();
@@ -96,8 +110,9 @@ namespace BKFViewer.Tests
             string path = w.Save(Path.Combine(dir, "sample.bkf"));
             BKFFile bkf = Open(path);
             int from = (secondSet * 100 + w.ToArray().Length - 1) / w.ToArray().Length;
-            bkf.ReadPartialBKFFile(from - 1, 100);
+            TapesSection root = bkf.ReadPartialBKFFile(from - 1, 100);
             Assert.Equal(new[] { "set Set-0 ", "volume D: ", "folder Pics", "file \u00fcn\u00ef.txt 7" }, events);
+            Assert.Equal("\u00fcn\u00ef.txt", root.Children.Single().Children.Single().Children.Single().Children.Single().Name);
         }
 
         [Fact]
@@ -111,6 +126,18 @@ namespace BKFViewer.Tests
             Assert.Equal(SampleEvents.Where(e => e.StartsWith("file")), events);
             Assert.Equal(100, progress.Last());
             Assert.True(progress.Count > 5);
+
+            // a file named in its stream before any folder goes to a recovered folder
+            MtfWriter w = new MtfWriter();
+            w.Tape("Media created 12/10/2026 at 13:45");
+            w.Filemark();
+            w.Set(1, "Daily", "alice");
+            w.Volume("C:");
+            w.File("loose.txt", new byte[] { 1 }, nameInStream: true);
+            w.EndSet(1);
+            TapesSection volume = new BKFFileQuick(w.Save(Path.Combine(dir, "loose.bkf"))).ReadBKFFile().Children[0].Children[0];
+            Assert.Equal("Recovered Folder", volume.Children.Single().Name);
+            Assert.Equal("loose.txt", volume.Children[0].Children.Single().Name);
         }
 
         [Fact]
@@ -170,6 +197,11 @@ namespace BKFViewer.Tests
             TapesSection root = Open(path).ReadBKFFile();
             Assert.Equal(new[] { "a.txt", "b.bin" }, root.Children[0].Children[0].Children[0].Children.Select(f => f.Name).ToArray());
             Assert.Equal(100, progress.Last());
+
+            // the end-of-data block ends the scan, keeping the tree
+            MtfWriter w = MtfWriter.Sample();
+            w.Bare("ETED");
+            AssertSampleTree(Open(w.Save(Path.Combine(dir, "ended.bkf"))).ReadBKFFile());
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace PrinoVex.Product.BKFRepair
     }
 
     /// <summary>
-    /// A stream of a DBLK: its header and, but for file data (STAN) and padding (SPAD), its data.
+    /// A stream of a DBLK: its header and, for the name streams (PNAM, FNAM) that the readers use, its data.
     /// </summary>
     public class NTBackupDataStream
     {
@@ -32,10 +32,10 @@ namespace PrinoVex.Product.BKFRepair
         public NTBackupDataStream(NTBackupStream Reader)
         {
             long length = ReadHeader(Reader);
-            if (Header.StreamID == "STAN" || Header.StreamID == "SPAD")
-                Reader.BaseStream.Seek(length, SeekOrigin.Current);
-            else
+            if (Header.StreamID == "PNAM" || Header.StreamID == "FNAM")
                 Data = Reader.ReadBytes((int)length);
+            else
+                Reader.BaseStream.Seek(length, SeekOrigin.Current);
             SkipPadding(Reader);
         }
         #endregion

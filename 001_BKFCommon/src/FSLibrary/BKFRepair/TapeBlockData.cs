@@ -120,7 +120,7 @@ namespace PrinoVex.Product.BKFRepair
                     throw new Exception();
                 }
             }
-            catch (Exception ex)
+            catch (EndOfStreamException ex)
             { }
         }
         private void validStreamMarker(NTBackupStream Reader,long p_offset)
@@ -185,10 +185,9 @@ namespace PrinoVex.Product.BKFRepair
                 string StreamsID = "";
                     do
                     {
-                        bool ValidStreamID = CheckStreamtype(StreamsID);
-
                         NTBackupDataStream DataStream = new NTBackupDataStream(Reader);
                         StreamsID = DataStream.Header.StreamID;
+                        bool ValidStreamID = CheckStreamtype(StreamsID);
                         if (StreamsID.Contains("\0\0"))
                         {
                             Reader.BaseStream.Position = offsetPosition; ;
@@ -216,7 +215,7 @@ namespace PrinoVex.Product.BKFRepair
             }
             catch (Exception ex)
             {
-
+                m_objLogFile.Error("ReadStreams()", ex);
             }
         }
         private bool CheckStreamtype(string StreamType)
@@ -286,6 +285,7 @@ namespace PrinoVex.Product.BKFRepair
                 catch (Exception exp)
                 {
                     m_objLogFile.Error("ReadFileStream", exp);
+                    break;
                 }
             }
             while ((StreamsID != "SPAD") && StreamsID != "");

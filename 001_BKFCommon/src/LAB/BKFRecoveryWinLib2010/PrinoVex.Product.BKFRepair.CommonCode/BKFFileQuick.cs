@@ -75,6 +75,7 @@ namespace PrinoVex.Product.BKFRepair
                     catch (Exception ex)
                     {
                         BKFFile.m_objLogFile.Error("ReadBKFFile()", ex);
+                        break;
                     }
                     tp = null;
                     switch (nextSetType)
@@ -152,6 +153,13 @@ namespace PrinoVex.Product.BKFRepair
                         case DataSetBlockType.MTF_FILE: //'FILE': FileBlock
                             FileBlock fileblock1 = (FileBlock)blk;
                             tp = null;
+                            if (CurDir == null)
+                            {
+                                CurDir = CurVol.AddFolder("Recovered Folder", blk.StartPosition);
+                                FolderCount++;
+                                if (FolderCountChange != null)
+                                    if (CurDir != null) FolderCountChange(FolderCount, CurDir);
+                            }
                             if ((fileblock1.FileAttributes & EFileAttributes.FILE_NAME_IN_STREAM_BIT) != 0)
                             {
                                 foreach (NTBackupDataStream strm in fileblock1.Streams)
@@ -197,17 +205,6 @@ namespace PrinoVex.Product.BKFRepair
                             else
                             {
                                 WriteLog("File::" + fileblock1.FileName);
-                                {
-                                    if (CurDir == null)
-                                    {
-                                        CurDir = CurVol.AddFolder("Recovered Folder", blk.StartPosition);
-                                        FolderCount++;
-                                        if (FolderCountChange != null)
-                                            if (CurDir != null) FolderCountChange(FolderCount, CurDir);
-
-                                    }
-
-                                }
                                 tp = CurDir.AddFile(fileblock1.FileName, blk.StartPosition, fileblock1.DisplayableSize, fileblock1.LastModificationDate
                                    );// FileBlock.FileName
                                 tp.BackupDate = fileblock1.BackupDate;
@@ -269,7 +266,7 @@ namespace PrinoVex.Product.BKFRepair
                 catch(Exception ex)
                 {
                     WriteLog(ex.Message);
-                    return null;
+                    break;
                 }
                 finally
                 {

@@ -290,6 +290,7 @@ namespace PrinoVex.Product.BKFRepair
 				try
 				{
 					pRootSection = new TapesSection("Recovered Folder",DataSetType.Root,0);
+					mStream.PercentDone-=new NTBackupStream.OnPercentDone(mStream_PercentDone);
 					mStream.PercentDone+=new NTBackupStream.OnPercentDone(mStream_PercentDone);
 					tempTotalDone = (ulong)((long)TotalSize * p_RangeFrom)/100;
 					GlobalData.total_Length = (ulong)((long)TotalSize * p_RangeTo)/100 ;
@@ -344,7 +345,7 @@ namespace PrinoVex.Product.BKFRepair
 								if(bdata.GetType().ToString().Contains("FolderBlock"))
 									fBlock = (FolderBlock)bdata ;
 								else
-									break;
+									continue;
 								if (pSetSection == null)
 								{
 									trSet = pRootSection.AddSet("Recovered Set"+setCount+" -  ", 0);
@@ -551,6 +552,7 @@ namespace PrinoVex.Product.BKFRepair
 				{
 					m_objLogFile.Error("ReadPartialBKFFile()",Ex);
 				}
+				return pRootSection;
 			}
 			return null;
 		}
@@ -607,6 +609,7 @@ namespace PrinoVex.Product.BKFRepair
 
 			//check if it is a tape backup file. else search file names in it. 
 			TapeBlockData bdata = new TapeBlockData();
+			mStream.PercentDone-=new NTBackupStream.OnPercentDone(mStream_PercentDone);
 			mStream.PercentDone+=new NTBackupStream.OnPercentDone(mStream_PercentDone);
 
 			//original list of first entries of SSET.
@@ -636,12 +639,13 @@ namespace PrinoVex.Product.BKFRepair
 				long earlierPosition = mStream.BaseStream.Position ;
 				if(temp.Contains("DIRB"))
 				{
-					ssetPointEtc = temp.IndexOf("DIRB");
+					int blockPoint = temp.IndexOf("DIRB");
 					mStream.BaseStream.Position = earlierPosition ;
-					mStream.BaseStream.Seek(-(subtractLength - ssetPointEtc),SeekOrigin.Current);
+					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
 						FolderBlock ssetTemp = (FolderBlock)mStream.ReadDBLK1();
+						ssetPointEtc = blockPoint;
 						lastVolumeType = DataSetBlockType.MTF_DIRB;
 						initialVolumeTypeFound = true;
 					}
@@ -731,6 +735,7 @@ namespace PrinoVex.Product.BKFRepair
 					catch (Exception Ex)
 					{
 						m_objLogFile.Error("ReadBKFFile()",Ex);
+						break;
 					}
 
 					TapesSection tst;
@@ -1054,7 +1059,7 @@ namespace PrinoVex.Product.BKFRepair
 				
 											break;
 						case DataSetBlockType.MTF_ETED:
-							return null;
+							return pRootSection;
 						case DataSetBlockType.MTF_SFMB:
 							break;
 						case DataSetBlockType.MTF_ESPB:
@@ -1180,6 +1185,7 @@ namespace PrinoVex.Product.BKFRepair
 			//check if it is a tape backup file. else search file names in it. 
 			TapesSection tst = null;
 			TapeBlockData bdata = new TapeBlockData();
+			mStream.PercentDone-=new NTBackupStream.OnPercentDone(mStream_PercentDone);
 			mStream.PercentDone+=new NTBackupStream.OnPercentDone(mStream_PercentDone);
 
 			//original list of first entries of SSET.
@@ -1210,12 +1216,13 @@ namespace PrinoVex.Product.BKFRepair
 				long earlierPosition = mStream.BaseStream.Position ;
 				if(temp.Contains("DIRB"))
 				{
-					ssetPointEtc = temp.IndexOf("DIRB");
+					int blockPoint = temp.IndexOf("DIRB");
 					mStream.BaseStream.Position = earlierPosition ;
-					mStream.BaseStream.Seek(-(subtractLength - ssetPointEtc),SeekOrigin.Current);
+					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
 						FolderBlock ssetTemp = (FolderBlock)mStream.ReadDBLK1();
+						ssetPointEtc = blockPoint;
 						lastVolumeType = DataSetBlockType.MTF_DIRB;
 						initialVolumeTypeFound = true;
 					}
@@ -1329,6 +1336,7 @@ namespace PrinoVex.Product.BKFRepair
 							catch (Exception Ex)
 							{
 								m_objLogFile.Error("ReadBKFFileDeepScan()",Ex);
+								break;
 							}
 
 							tst = null;
@@ -1616,9 +1624,10 @@ namespace PrinoVex.Product.BKFRepair
 								break;
 							}
 						}
-						catch (Exception)
+						catch (Exception Ex)
 						{
-							return null;
+							m_objLogFile.Error("ReadBKFFileDeepScan()",Ex);
+							break;
 						}
 					}
 					list_iterator ++ ;
@@ -1639,6 +1648,7 @@ namespace PrinoVex.Product.BKFRepair
 
 		private void registerUpdateEvent()
 		{
+			mStream.onUpdateScanStatus-=new NTBackupStream.updateScanStatus(updateStatus);
 			mStream.onUpdateScanStatus+=new NTBackupStream.updateScanStatus(updateStatus);
 		}
 		public void updateStatus(int perDone, ulong totalDone, ulong totalSize)
@@ -1665,7 +1675,8 @@ namespace PrinoVex.Product.BKFRepair
 
 		public void Close()
 		{
-			mStream.Close();
+			if (mStream != null)
+				mStream.Close();
 		}
 
 		public void WriteLog(string Message)
