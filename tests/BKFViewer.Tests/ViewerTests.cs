@@ -114,6 +114,17 @@ namespace BKFViewer.Tests
         }
 
         [Fact]
+        public void QuickScan_OfAFileThatCannotBeRead_SaysSo()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "cut-" + Guid.NewGuid().ToString("N") + ".bkf");
+            File.WriteAllBytes(path, MtfWriter.Sample().ToArray().Take(60).ToArray());
+            Set("m_BkfFileName", path);
+            Call("readBKFFile");
+            Assert.Equal("The file could not be read.", Application.OpenForms.OfType<ScanProgressForm>().Last().sysLabelScanStatus.Text);
+            File.Delete(path);
+        }
+
+        [Fact]
         public void DeepScan_FillsTheTreeOfEverySet()
         {
             Set("QuickLoad", false);
@@ -144,9 +155,15 @@ namespace BKFViewer.Tests
             tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0].Nodes[0];
             DataGridView grid = Field<DataGridView>("FileGridView");
             grid.Rows[0].Selected = true;
+            // the preview folder of an earlier preview is emptied, the folder around it kept
+            string temp = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/TempFolder";
+            Directory.CreateDirectory(temp + "/BRASATRO");
+            File.WriteAllText(temp + "/BRASATRO/old.txt", "");
+            File.WriteAllText(temp + "/keep.txt", "");
             Call("FileGridView_CellClick", grid, new DataGridViewCellEventArgs(2, 0));
-            string preview = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/TempFolder/BRASATRO/c.txt";
-            Assert.Equal(MtfWriter.Text, File.ReadAllText(preview));
+            Assert.Equal(MtfWriter.Text, File.ReadAllText(temp + "/BRASATRO/c.txt"));
+            Assert.False(File.Exists(temp + "/BRASATRO/old.txt"));
+            Assert.True(File.Exists(temp + "/keep.txt"));
         }
 
         [Fact]
@@ -163,8 +180,14 @@ namespace BKFViewer.Tests
             search.Text = "b.b";
             Call("btnSearch_Click", null, EventArgs.Empty);
             Assert.Equal("Search Results (1)", Field<GroupBox>("GroupBox_FileView").Text);
-            Assert.Equal("b.bin", Field<DataGridView>("FileGridView").Rows[0].Cells["FileName"].Value);
-            search.Text = "nothing";
+            DataGridView grid = Field<DataGridView>("FileGridView");
+            Assert.Equal("b.bin", grid.Rows[0].Cells["FileName"].Value);
+            Assert.Equal(grid.Rows[0].Cells["INode"].Value, grid.Rows[0].Cells["INode"].Value);
+            // a result checked by its cell stays checked when the header box is checked
+            Call("FileGridView_CellClick", grid, new DataGridViewCellEventArgs(0, 0));
+            Field<CheckBox>("m_CheckboxHeader").Checked = true;
+            Assert.Equal(new[] { "b.bin" }, Field<Dictionary<int, TapesSection>>("selectedFiles").Values.Select(f => f.Name));
+            search.Text = "[x";
             Call("btnSearch_Click", null, EventArgs.Empty);
             Assert.Equal("No files matched the given criteria", Field<Label>("lblPath").Text);
         }
@@ -209,6 +232,7 @@ namespace BKFViewer.Tests
             DataGridView grid = Field<DataGridView>("FileGridView");
             Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(true, r.Cells["check"].Value));
             Assert.Equal(new[] { "a.txt", "b.bin" }, Field<Dictionary<int, TapesSection>>("selectedFiles").Values.Select(f => f.Name));
+            docs.Nodes[0].Checked = true;
             docs.Checked = true;
             Assert.True(docs.Nodes[0].Checked);
         }

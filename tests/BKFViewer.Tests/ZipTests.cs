@@ -27,8 +27,11 @@ namespace BKFViewer.Tests
 
         public void Dispose() { Directory.Delete(dir, true); }
 
-        /// <summary>An archive of a folder, two deflated files and a stored one; if damaged, the folder's local header and directory offset are broken.</summary>
-        string MakeZip(bool damaged = false)
+        /// <summary>
+        /// An archive of a folder, two deflated files and a stored one; if damaged, the folder's local header and directory offset are broken;
+        /// with extras, each local header has an extra field and each directory entry a comment.
+        /// </summary>
+        string MakeZip(bool damaged = false, bool extras = false)
         {
             MemoryStream zip = new MemoryStream();
             BinaryWriter w = new BinaryWriter(zip);
@@ -48,20 +51,21 @@ namespace BKFViewer.Tests
                 }
                 byte[] name = Encoding.UTF8.GetBytes(e.Item1);
                 bool broken = damaged && e.Item1 == "docs/";
-                Func<int, byte[]> fields = nameLength =>
+                byte[] extra = extras ? new byte[] { 0xFE, 0xCA, 0, 0 } : new byte[0], comment = Encoding.ASCII.GetBytes(extras ? "note" : "");
+                Func<int, int, byte[]> fields = (nameLength, extraLength) =>
                 {
                     MemoryStream m = new MemoryStream();
                     BinaryWriter f = new BinaryWriter(m);
                     f.Write((short)20); f.Write((short)0); f.Write((short)(e.Item3 ? 8 : 0)); f.Write(0x5D8A6000);
-                    f.Write(0); f.Write(data.Length); f.Write(e.Item2.Length); f.Write((short)nameLength); f.Write((short)0);
+                    f.Write(0); f.Write(data.Length); f.Write(e.Item2.Length); f.Write((short)nameLength); f.Write((short)extraLength);
                     return m.ToArray();
                 };
                 MemoryStream c = new MemoryStream();
                 BinaryWriter cw = new BinaryWriter(c);
-                cw.Write(0x02014B50); cw.Write((short)20); cw.Write(fields(name.Length)); cw.Write(new byte[6]); cw.Write(0);
-                cw.Write(broken ? 2 : (int)zip.Position); cw.Write(name);
+                cw.Write(0x02014B50); cw.Write((short)20); cw.Write(fields(name.Length, 0)); cw.Write((short)comment.Length); cw.Write(new byte[4]); cw.Write(0);
+                cw.Write(broken ? 2 : (int)zip.Position); cw.Write(name); cw.Write(comment);
                 central.Add(c.ToArray());
-                w.Write(0x04034B50); w.Write(fields(broken ? -1 : name.Length)); w.Write(name); w.Write(data);
+                w.Write(0x04034B50); w.Write(fields(broken ? -1 : name.Length, extra.Length)); w.Write(name); w.Write(extra); w.Write(data);
             }
             long start = zip.Position;
             foreach (byte[] c in central) w.Write(c);
@@ -92,6 +96,13 @@ namespace BKFViewer.Tests
             Assert.Equal(Stored, zip.GetFileContents("Temp\\docs\\stored.txt", null));
             Assert.False(zip.IsCorrupted);
             Assert.Equal(4, counts.Last());
+
+            // with no progress handlers attached, and with data that does not inflate
+            PrinoVex.Zip.ZipFile bare = new PrinoVex.Zip.ZipFile(MakeZip());
+            bare.Read();
+            Assert.Equal(zip.FileEntries.Keys.Cast<string>(), bare.FileEntries.Keys.Cast<string>());
+            ((PrinoVex.Zip.ZipFileEntry)bare.FileEntries["Temp\\readme.txt"]).FileData = new byte[] { 0xFF, 0xFF };
+            Assert.Null(bare.GetFileContents("Temp\\readme.txt", null));
         }
 
         [Fact]
@@ -105,20 +116,23 @@ namespace BKFViewer.Tests
         }
 
         [Fact]
-        public void ReadAndWrite_WritesTheFirstEntry()
+        public void ReadAndWrite_WritesAnArchiveOfEveryEntry()
         {
-            string path = MakeZip();
             string copy = Path.Combine(dir, "copy.zip");
-            Open(path).ReadAndWrite(copy);
-            byte[] original = File.ReadAllBytes(path), written = File.ReadAllBytes(copy);
-            Assert.Equal(original.Take(35), written.Take(35));
-            Assert.Equal(0x02014B50, BitConverter.ToInt32(written, 35));
+            Open(MakeZip(extras: true)).ReadAndWrite(copy);
+            using (ZipArchive written = new ZipArchive(File.OpenRead(copy)))
+            {
+                Assert.Equal(new[] { "docs/", "readme.txt", "docs/data.bin", "docs/stored.txt" }, written.Entries.Select(e => e.FullName));
+                MemoryStream data = new MemoryStream();
+                using (Stream s = written.GetEntry("docs/data.bin").Open()) s.CopyTo(data);
+                Assert.Equal(MtfWriter.Data(5000), data.ToArray());
+            }
         }
 
         [Fact]
         public void Read_OnADamagedArchive_RecoversTheEntriesThroughTheCentralDirectory()
         {
-            PrinoVex.Zip.ZipFile zip = Open(MakeZip(damaged: true));
+            PrinoVex.Zip.ZipFile zip = Open(MakeZip(damaged: true, extras: true));
             zip.Read();
             Assert.True(zip.IsCorrupted);
             Assert.Equal(Text, zip.GetFileContents("readme.txt", null));

@@ -117,7 +117,7 @@ namespace PrinoVex.Product.BKFRepair
             {
                 if (m_DataGridFlag)
                 {
-                    this.Dispose();
+                    file.StopLoading = true;
                 }
                 else
                 {
@@ -226,9 +226,9 @@ namespace PrinoVex.Product.BKFRepair
                         PrinoVex.Gadgets.Util.ShowAlert(Message.CAPTION, "This feature is available in Registered Version.");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                m_objLogFile.Error("viewFileToolStripMenuItem_Click()", ex);
             }
         }
 
@@ -534,7 +534,7 @@ namespace PrinoVex.Product.BKFRepair
                                     statusPanel.Visible = false;
                                     m_bProcessFlag = false;
                                     GlobalData.ExtractFlag = false;
-                                    continue;
+                                    break;
                                 }
                                 string itemWithSlashes = null;
                                 if (str.Contains("/"))
@@ -601,13 +601,12 @@ namespace PrinoVex.Product.BKFRepair
                                 {
                                     statusForm.Show();
                                     GlobalData.LowDiskSpace = false;
-                                    FileStream outputStream = new FileStream(path, FileMode.Create);
-                                    if (buffer != null)
-                                        outputStream.Write(buffer, 0, buffer.Length);
-                                    outputStream.Close();
+                                    using (FileStream outputStream = new FileStream(path, FileMode.Create))
+                                        if (buffer != null)
+                                            outputStream.Write(buffer, 0, buffer.Length);
                                     fileCnt++;
                                     progress = ((float)fileCnt / (float)ItemList.Count) * 100;
-                                    if (@file.PercentDone != null || progress <= 100)
+                                    if (@file.PercentDone != null && progress <= 100)
                                         @file.PercentDone((int)progress, (ulong)fileCnt, (ulong)ItemList.Count);
                                     @file.FileCount(fileCnt);
                                     @file.FileSave(path);
@@ -628,7 +627,7 @@ namespace PrinoVex.Product.BKFRepair
                         }
                         fileCnt = ItemList.Count;
                         progress = ((float)fileCnt / (float)ItemList.Count) * 100;
-                        if (@file.PercentDone != null || progress <= 100)
+                        if (@file.PercentDone != null && progress <= 100)
                             @file.PercentDone((int)progress, (ulong)fileCnt, (ulong)ItemList.Count);
                         @file.FileCount(fileCnt);
                         ItemList.Clear();
@@ -644,7 +643,7 @@ namespace PrinoVex.Product.BKFRepair
                             statusForm.sysButtonStop.Text = "Close";
                             statusForm.sysLabelPath.Text = path;
                             statusForm.sysLabelScanStatus.Text = "Extraction Aborted By User";
-                            ShowMessage("Extraction completed successfully.");
+                            ShowMessage("Extraction aborted by user.");
                         }
                         else
                         {
@@ -803,7 +802,7 @@ namespace PrinoVex.Product.BKFRepair
                             objForm.sysButtonStop.Text = "Close";
                             statusPanel.Visible = false;
                             objForm.sysLabelScanStatus.Text = "Extraction Aborted By User.";
-                            ShowMessage("Extraction completed successfully. The files are extracted at " + fullPath);
+                            ShowMessage("Extraction aborted by user.");
                             GroupBox_FileView.Text = "Extracted files (" + savedFileCount + ")";
                         }
                         else
@@ -823,6 +822,10 @@ namespace PrinoVex.Product.BKFRepair
             catch (Exception ex)
             {
                 m_objLogFile.Error("extractSelectedtoolStripClick_Click()", ex);
+                ShowMessage("Extraction failed: " + ex.Message);
+                doEnableUICtrls(true);
+                m_bProcessFlag = false;
+                this.Enabled = true;
             }
         }
 

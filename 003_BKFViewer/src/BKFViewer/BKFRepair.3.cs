@@ -28,15 +28,17 @@ namespace PrinoVex.Product.BKFRepair
             {
                 if (string.IsNullOrEmpty(m_BkfFileName))
                 {
-                    OpenFileDialog dlg = new OpenFileDialog();
-                    dlg.Filter = "Backup files (*.bkf)|*.bkf|All files (*.*)|*.*";
-                    if (dlg.ShowDialog() != DialogResult.OK)
+                    using (OpenFileDialog dlg = new OpenFileDialog())
                     {
-                        doEnableContextMenues(true);
-                        menu_detailedLoad.Enabled = MenuItem_Load.Enabled = MenuStrip_load.Enabled = true;
-                        return;
+                        dlg.Filter = "Backup files (*.bkf)|*.bkf|All files (*.*)|*.*";
+                        if (dlg.ShowDialog() != DialogResult.OK)
+                        {
+                            doEnableContextMenues(true);
+                            menu_detailedLoad.Enabled = MenuItem_Load.Enabled = MenuStrip_load.Enabled = true;
+                            return;
+                        }
+                        m_BkfFileName = dlg.FileName;
                     }
-                    m_BkfFileName = dlg.FileName;
                 }
                 string fileName = m_BkfFileName;
                 m_BkfFileName = null;
@@ -157,6 +159,8 @@ namespace PrinoVex.Product.BKFRepair
             catch (Exception ex)
             {
                 m_objLogFile.Error("saveFolderNodeData()", ex);
+                progress.sysLabelScanStatus.Text = "Extraction failed.";
+                ShowMessage("Extraction failed: " + ex.Message);
             }
             progress.sysButtonStop.Text = "Close";
         }

@@ -115,6 +115,11 @@ namespace PrinoVex.Product.BKFRepair
             catch (Exception ex)
             {
                 m_objLogFile.Error("openBackUpFile()", ex);
+                progress.sysLabelScanStatus.ForeColor = Color.Red;
+                progress.sysLabelScanStatus.Text = "The file could not be read.";
+                progress.sysButtonStop.Text = "Close";
+                statusPanel.Visible = false;
+                return;
             }
             if (!GlobalData.StopProcessing)
             {
@@ -246,6 +251,8 @@ namespace PrinoVex.Product.BKFRepair
                             childNode.ExtractTo(this.msBkUpFile, FilePath, childNode);
                             progress.sysLabelPath.Text = FilePath;
                             childNode.FileSave = null;
+                            childNode.PercentDone = null;
+                            childNode.UpdatedFileCount = null;
                         }
 
                     }
@@ -291,6 +298,8 @@ namespace PrinoVex.Product.BKFRepair
 
                                 childNode.ExtractTo(this.msBkUpFile, FilePath, childNode);
                                 childNode.FileSave = null;
+                                childNode.PercentDone = null;
+                                childNode.UpdatedFileCount = null;
                             }
                         }
                         if (subNode.Nodes.Count > 0)
@@ -630,6 +639,7 @@ namespace PrinoVex.Product.BKFRepair
                 if(FileGridView.SelectedRows.Count == 0)
                 {
                     PrinoVex.Gadgets.Util.ShowAlert(Message.CAPTION, "Please select the file to extract.");
+                    doEnableUICtrls(true);
                 }
                 else
                 {
@@ -744,8 +754,11 @@ namespace PrinoVex.Product.BKFRepair
                                 count = selectedFiles.Count;
 
                                 float fFileCount = (float)count / (float)selectedFiles.Count * 100;
-                                childNode.PercentDone((int)fFileCount, (ulong)count, (ulong)selectedFiles.Count);
-                                childNode.UpdatedFileCount(count);
+                                if (childNode != null)
+                                {
+                                    childNode.PercentDone((int)fFileCount, (ulong)count, (ulong)selectedFiles.Count);
+                                    childNode.UpdatedFileCount(count);
+                                }
 
                                 GlobalData.FileCount = 0;
 
@@ -761,7 +774,7 @@ namespace PrinoVex.Product.BKFRepair
                                         progress.sysButtonStop.Text = "Close";
                                         statusPanel.Visible = false;
                                         progress.sysLabelScanStatus.Text = "Extraction Aborted By User.";
-                                        ShowMessage("Extraction completed successfully. The files are extracted at " + FilePath);
+                                        ShowMessage("Extraction aborted by user.");
 
                                         GroupBox_FileView.Text = "Extracted files (" + selectedFiles.Count + ")";
                                     }
@@ -777,8 +790,10 @@ namespace PrinoVex.Product.BKFRepair
 
                                 selectedFiles.Clear();
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                m_objLogFile.Error("gridPopupSave_Click()", ex);
+                                ShowMessage("Extraction failed: " + ex.Message);
                                 doEnableUICtrls(true);
                                 closeSaveWindow();
                                 statusPanel.Visible = false;

@@ -161,7 +161,8 @@ namespace PrinoVex.Zip
                             compSize = zipEntry.CentralHeader.CompressedSize;
                         }
                         int unCompDestLength = Convert.ToInt32(unCompSize);
-                        uncompress(arrUnComp, ref unCompDestLength, zipEntry.FileData, compSize);
+                        if (uncompress(arrUnComp, ref unCompDestLength, zipEntry.FileData, compSize) != 0)
+                            throw new IOException("The data of " + fileName + " could not be decompressed.");
 
                         return arrUnComp;
                     }
@@ -249,14 +250,16 @@ namespace PrinoVex.Zip
                     float ratio = (float)zipFile.Position / (float)GlobalData.total_Length;
                     float percentDone = ratio * 100;
 
-                    if (PercentDone != null || percentDone <= 100)
+                    if (PercentDone != null && percentDone <= 100)
                         PercentDone((int)percentDone, f_TotalDone, GlobalData.total_Length);
 
-                    FileCount(FileCnt);
+                    if (FileCount != null)
+                        FileCount(FileCnt);
 
                 }
                 f_TotalDone = GlobalData.total_Length;
-                PercentDone(100, f_TotalDone, GlobalData.total_Length);
+                if (PercentDone != null)
+                    PercentDone(100, f_TotalDone, GlobalData.total_Length);
             }
             catch (Exception e)
             {
@@ -381,9 +384,10 @@ namespace PrinoVex.Zip
                     f_TotalDone = (ulong)zipFile.Position;
                     float ratio = (float)zipFile.Position / (float)GlobalData.total_Length;
                     float percentDone = ratio * 100;
-                    if (PercentDone != null || percentDone <= 100)
+                    if (PercentDone != null && percentDone <= 100)
                         PercentDone((int)percentDone, f_TotalDone, GlobalData.total_Length);
-                    FileCount(FileCnt);
+                    if (FileCount != null)
+                        FileCount(FileCnt);
                 }
             }
             catch (Exception e)
@@ -432,6 +436,8 @@ namespace PrinoVex.Zip
 
                         skipCorruptPortion(zipFile, zipFileReader, ref filePosition, ref firstByte);
                     }
+                    else
+                        zipFile.Seek(-4, SeekOrigin.Current);
 
 
                     centralHeader = new ArrayList();
@@ -498,6 +504,7 @@ namespace PrinoVex.Zip
                         zipEntry.CentralHeader = cHeader;
                         //store the filename of the current file into zipentry.filename property
                         initZipFileName(zipEntry, zipEntry.CentralHeader.FileNameLength, zipFileReader);
+                        zipFile.Seek(cHeader.ExtraFieldLength + cHeader.FileCommentLength, SeekOrigin.Current);
                         cHeader.FileName = zipEntry.FileName;
                         zipEntry.CentralHeader.FileName = zipEntry.FileName;
                         zipEntry.CompressRatio = (1F - (float)zipEntry.CentralHeader.CompressedSize / zipEntry.CentralHeader.UncompressedSize) * 100;
@@ -521,7 +528,7 @@ namespace PrinoVex.Zip
                 float ratio = 1F - (float)(zipFile.Length - zipFile.Position) / zipFile.Length;
                 long percentDone = (long)(ratio * 100);
 
-                if (PercentDone != null || percentDone <= 100)
+                if (PercentDone != null && percentDone <= 100)
                     PercentDone((int)percentDone, (ulong)zipFile.Position, (ulong)zipFile.Length);
             }
 
@@ -549,7 +556,7 @@ namespace PrinoVex.Zip
                 float ratio = 1F - (float)(zipFile.Length - zipFile.Position) / zipFile.Length;
                 long percentDone = (long)(ratio * 100);
 
-                if (PercentDone != null || percentDone <= 100)
+                if (PercentDone != null && percentDone <= 100)
                     PercentDone((int)percentDone, (ulong)zipFile.Position, (ulong)zipFile.Length);
             }
 
@@ -607,9 +614,10 @@ namespace PrinoVex.Zip
                     float ratio = 1F - (float)(zipFile.Length - zipFile.Position) / zipFile.Length;
                     float percentDone = (float)(ratio * 100);
 
-                    if (PercentDone != null || percentDone <= 100)
+                    if (PercentDone != null && percentDone <= 100)
                         PercentDone((int)percentDone, (ulong)zipFile.Position, (ulong)zipFile.Length);
-                    FileCount(FileCnt);
+                    if (FileCount != null)
+                        FileCount(FileCnt);
 
                 }
             }
@@ -894,9 +902,10 @@ namespace PrinoVex.Zip
                     float ratio = 1F - (float)(zipFile.Length - zipFile.Position) / zipFile.Length;
                     float percentDone = ratio * 100;
 
-                    if (PercentDone != null || percentDone <= 100)
+                    if (PercentDone != null && percentDone <= 100)
                         PercentDone((int)percentDone, (ulong)zipFile.Position, (ulong)zipFile.Length);
-                    FileCount(FileCnt);
+                    if (FileCount != null)
+                        FileCount(FileCnt);
                 }
             }
             catch (Exception e)
@@ -1039,13 +1048,13 @@ namespace PrinoVex.Zip
             zipWriter.Write(fileEntry.Header.CompressedSize);
             zipWriter.Write(fileEntry.Header.UncompressedSize);
             zipWriter.Write(fileEntry.Header.FileNameLength);
-            zipWriter.Write(fileEntry.Header.ExtraFieldLength);
-            zipWriter.Write(fileEntry.Header.ExtraFieldLength);
-            zipWriter.Write((Int32)0);
-            zipWriter.Write((Int32)0);
-            zipWriter.Write((Int32)0);
-            zipWriter.Write((Int32)0);
-            zipWriter.Write(fileEntry.FileName);
+            zipWriter.Write((Int16)0); // no extra field in the central header
+            zipWriter.Write((Int16)0); // file comment length
+            zipWriter.Write((Int16)0); // disk number start
+            zipWriter.Write((Int16)0); // internal file attributes
+            zipWriter.Write((Int32)0); // external file attributes
+            zipWriter.Write(fileEntry.CentralHeader.OffSetLocalHeader);
+            zipWriter.Write(Encoding.UTF8.GetBytes(fileEntry.FileName));
         }
 
         private ZipFileEntry readLocalHeaderFilesAndWrite(FileStream zipFile, BinaryReader zipFileReader, BinaryWriter zipWriter)
@@ -1079,6 +1088,7 @@ namespace PrinoVex.Zip
                 initZipLocalHeaderAndWrite(zipEntry, zipFileReader, zipWriter, out compressSize, out fileFilenameLength);
                 //store the filename of the current file into zipentry.filename property
                 initZipFileNameAndWrite(zipEntry, fileFilenameLength, zipFileReader, zipWriter);
+                zipWriter.Write(zipFileReader.ReadBytes(zipEntry.Header.ExtraFieldLength));
 
                 initZipDataAndWrite(zipEntry, zipFileReader, zipWriter, compressSize);
 
@@ -1239,19 +1249,38 @@ namespace PrinoVex.Zip
                 //首读
                 zipFile = new FileStream(FileName, FileMode.Open);
                 zipWriter = new BinaryWriter(new FileStream(destFileName, FileMode.Create));
-                zipEntry = readLocalHeaderFilesAndWrite(zipFile, zipFileReader, zipWriter);
+                centralHeader = new ArrayList();
+                while ((zipEntry = readLocalHeaderFilesAndWrite(zipFile, zipFileReader, zipWriter)) != null)
+                {
+                    zipEntry.CentralHeader = new ZipCentralHeader();
+                    zipEntry.CentralHeader.OffSetLocalHeader = (int)filePosition;
+                    centralHeader.Add(zipEntry);
+                    filePosition = zipWriter.BaseStream.Position;
+                }
                 //重写
-                readAndWriteCentralHeader(zipWriter, zipEntry);
-                zipWriter.BaseStream.Close();
-                zipFile.Close();
+                foreach (ZipFileEntry entry in centralHeader)
+                    readAndWriteCentralHeader(zipWriter, entry);
+                // end of central directory: entries, its size and offset
+                int centralSize = (int)(zipWriter.BaseStream.Position - filePosition);
+                zipWriter.Write(0x06054B50);
+                zipWriter.Write((Int32)0);
+                zipWriter.Write((Int16)centralHeader.Count);
+                zipWriter.Write((Int16)centralHeader.Count);
+                zipWriter.Write(centralSize);
+                zipWriter.Write((Int32)filePosition);
+                zipWriter.Write((Int16)0);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                
+                m_objLogFile.Error("ReadAndWrite()", e);
+                throw;
             }
             finally
             {
-                
+                if (zipWriter != null)
+                    zipWriter.Close();
+                if (zipFile != null)
+                    zipFile.Close();
             }
 
         }

@@ -549,8 +549,7 @@ namespace PrinoVex.Product.BKFRepair
                             {
                                 if (fileRow.ItemArray[1].Equals(searchedFileRow.ItemArray[1]))
                                 {
-                                    if (!(Boolean)fileRow[0]) fileRow[0] = true;
-                                    else fileRow[0] = false;
+                                    fileRow[0] = blCheck;
                                 }
                             }
                         }
@@ -637,7 +636,7 @@ namespace PrinoVex.Product.BKFRepair
         {
             foreach (TreeNode childNode in selectedNode.Nodes)
             {
-                childNode.Checked = !childNode.Checked;
+                childNode.Checked = selectedNode.Checked;
                 if (childNode.Nodes.Count > 0) checkAllChildNode(childNode);
             }
         }

@@ -34,6 +34,7 @@ namespace PrinoVex.Product.BKFRepair
 
                 if (result == DialogResult.Cancel)
                 {
+                    doEnableContextMenues(true);
                     return;
                 }
 
@@ -48,6 +49,7 @@ namespace PrinoVex.Product.BKFRepair
 
                     if (result == DialogResult.Cancel)
                     {
+                        doEnableContextMenues(true);
                         return;
                     }
 
@@ -164,7 +166,7 @@ namespace PrinoVex.Product.BKFRepair
             
             try
             {
-                fileRows = FileTable.Select("[FileName] like '%" + searchText.Replace("'", "''") + "%'");
+                fileRows = FileTable.Select("[FileName] like '%" + Regex.Replace(searchText, @"[\[\]]", "[$0]").Replace("'", "''") + "%'");
                 
                 if (fileRows.Length == 0)
                 {
@@ -186,9 +188,9 @@ namespace PrinoVex.Product.BKFRepair
                                 m_CheckboxHeader.Checked = false;
                         }
 
+                        Regex r1 = new Regex(Regex.Escape(txtSearch.Text).Replace(@"\*", ".*"), RegexOptions.IgnoreCase);
                         for (int index = 0; index < m_namesofFile.Count; index++)
                         {
-                            Regex r1 = new Regex(searchText, RegexOptions.IgnoreCase);
                             Match m1 = r1.Match(Path.GetFileName(m_namesofFile[index]));
                             try
                             {
@@ -273,6 +275,7 @@ namespace PrinoVex.Product.BKFRepair
                         if (FileGridView.VirtualMode == false)
                         {
                             FileGridView.VirtualMode = true;
+                            FileGridView.CellValueNeeded -= new DataGridViewCellValueEventHandler(FileGridView_CellValueNeeded);
                             FileGridView.CellValueNeeded += new DataGridViewCellValueEventHandler(FileGridView_CellValueNeeded);
                         }
 
@@ -355,8 +358,7 @@ namespace PrinoVex.Product.BKFRepair
                  }
                  else if (FileGridView.Columns[e.ColumnIndex].Name == "INode")
                  {
-                     m_FileInodeCnt++;
-                     e.Value = m_FileInodeCnt;
+                     e.Value = e.RowIndex + 1;
                  }
                  else if (FileGridView.Columns[e.ColumnIndex].Name == "FileName")
                      e.Value = fileRows[e.RowIndex][FileGridView.Columns[e.ColumnIndex].Name];
@@ -434,6 +436,8 @@ namespace PrinoVex.Product.BKFRepair
                     progress.onClose += new ScanProgressForm.closeScanForm(enableMainWindow);
                     sec.ExtractTo(msBkUpFile, pathToSave, sec);
                     sec.FileSave = null;
+                    sec.PercentDone = null;
+                    sec.UpdatedFileCount = null;
                
                 }
 
@@ -713,11 +717,11 @@ namespace PrinoVex.Product.BKFRepair
                     } 
                     if (  FileGridView[e.ColumnIndex, e.RowIndex].Value.ToString() == "True")
                     {
-                        SelectedItem.Add(FileGridView[1, e.RowIndex].Value.ToString());
+                        SelectedItem.Add(FileGridView[2, e.RowIndex].Value.ToString());
                     }
                     else
                     {
-                        SelectedItem.Remove(FileGridView[1, e.RowIndex].Value.ToString());
+                        SelectedItem.Remove(FileGridView[2, e.RowIndex].Value.ToString());
                     }
                     
 
@@ -767,7 +771,7 @@ namespace PrinoVex.Product.BKFRepair
                 else if (e.ColumnIndex == 0)
                 {
                     bool selected = (bool)FileGridView[0, e.RowIndex].Value;
-                    if (selected)
+                    if (!selected)
                     {
                         FileGridView[0, e.RowIndex].Value = false;
                         string fileName = FileGridView["FileName", e.RowIndex].Value as string;
@@ -791,7 +795,8 @@ namespace PrinoVex.Product.BKFRepair
             }
             catch (Exception ex)
             {
-                
+                m_objLogFile.Error("FileGridView_CellContentClick()", ex);
+                FileGridView.Enabled = true;
             }
         }
 

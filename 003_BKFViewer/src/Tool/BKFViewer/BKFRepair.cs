@@ -329,8 +329,7 @@ namespace PrinoVex.Product.BKFRepair
         {
             try
             {
-                TempPath = Path.GetDirectoryName(DirPath);
-                Directory.Delete(TempPath, true);
+                Directory.Delete(DirPath, true);
             }
             catch (Exception e)
             {
@@ -361,11 +360,11 @@ namespace PrinoVex.Product.BKFRepair
                 }
                 if (this.FileGridView[e.ColumnIndex, e.RowIndex].Value.ToString() == "True")
                 {
-                    this.SelectedItem.Add(this.FileGridView[1, e.RowIndex].Value.ToString());
+                    this.SelectedItem.Add(this.FileGridView[2, e.RowIndex].Value.ToString());
                 }
                 else
                 {
-                    this.SelectedItem.Remove(this.FileGridView[1, e.RowIndex].Value.ToString());
+                    this.SelectedItem.Remove(this.FileGridView[2, e.RowIndex].Value.ToString());
                 }
             }
         }

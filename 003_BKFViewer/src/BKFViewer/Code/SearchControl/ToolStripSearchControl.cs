@@ -66,6 +66,7 @@ namespace PrinoVex.Product.BKFRepair
                                 doEnableContextMenues(true);
                                 statusPanel.Visible = false;
                                 m_bProcessFlag = false;
+                                break;
                             }
                             else
                             {
@@ -91,13 +92,12 @@ namespace PrinoVex.Product.BKFRepair
                                     try
                                     {
                                         GlobalData.LowDiskSpace = false;
-                                        FileStream file1 = new FileStream(destinationPath, FileMode.Create);
-                                        if (fileData != null)
-                                            file1.Write(fileData, 0, fileData.Length);
-                                        file1.Close();
+                                        using (FileStream file1 = new FileStream(destinationPath, FileMode.Create))
+                                            if (fileData != null)
+                                                file1.Write(fileData, 0, fileData.Length);
                                         savedFileCount++;
                                         float value2 = ((float)savedFileCount / (float)SelectedItem.Count) * 100;
-                                        if (file.PercentDone != null || value2 <= 100)
+                                        if (file.PercentDone != null && value2 <= 100)
                                             file.PercentDone((int)value2, (ulong)savedFileCount, (ulong)SelectedItem.Count);
                                         file.FileCount(savedFileCount);
                                         file.FileSave(destinationPath);
@@ -113,7 +113,7 @@ namespace PrinoVex.Product.BKFRepair
                             }
                         }
                         float value = ((float)SelectedItem.Count / (float)SelectedItem.Count) * 100;
-                        if (file.PercentDone != null || value <= 100)
+                        if (file.PercentDone != null && value <= 100)
                             file.PercentDone((int)value, (ulong)savedFileCount, (ulong)SelectedItem.Count);
 
                         ItemList.Clear();
@@ -142,6 +142,11 @@ namespace PrinoVex.Product.BKFRepair
                             }
 
                         }
+                    }
+                    else
+                    {
+                        ExtractThread.Join();
+                        ItemList.Clear();
                     }
                 }
                 #endregion
@@ -228,7 +233,7 @@ namespace PrinoVex.Product.BKFRepair
                 lblPath.Text = senderTreeView.SelectedNode.FullPath;
                 if (lblPath.Text.Contains("&"))
                 {
-                    lblPath.Text += "&&";
+                    lblPath.Text = lblPath.Text.Replace("&", "&&");
                 }
 
                 if(m_DataGridFlag)
@@ -510,7 +515,7 @@ namespace PrinoVex.Product.BKFRepair
                                 row["check"] = false;
                                 row["FileName"] = detailsChild.Name;
                                 
-                                row["FileSize"] = detailsChild.FileSize/1024;
+                                row["FileSize"] = detailsChild.FileSize;
                                 row["FileType"] = getFileExtension(detailsChild.Name, out icon);
                                 row["LastModifiedOn"] = detailsChild.LastModified;
                                 row["FileData"] = detailsChild;
@@ -522,8 +527,9 @@ namespace PrinoVex.Product.BKFRepair
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                m_objLogFile.Error("fillList()", ex);
             }
         }
 
@@ -608,8 +614,10 @@ namespace PrinoVex.Product.BKFRepair
                         }
                 FileGridView.Enabled = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                m_objLogFile.Error("FileGridView_CellValueChanged()", ex);
+                FileGridView.Enabled = true;
             }
         }
 
