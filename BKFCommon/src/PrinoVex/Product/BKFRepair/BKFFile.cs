@@ -186,7 +186,7 @@ namespace PrinoVex.Product.BKFRepair
                                             td.mStream.BaseStream.Position = newPoint_if1;
                                             try
                                             {
-                                                BODataSetBlock ssetTemp = (BODataSetBlock)td.mStream.ReadDBLK1();
+                                                BODataSetBlock ssetTemp = (BODataSetBlock)td.mStream.ReadDBLKWithoutProgress();
                                                 if (!td.SSETList.Contains(newPoint_if1))
                                                     td.SSETList.Add(newPoint_if1);
                                             }
@@ -241,7 +241,7 @@ namespace PrinoVex.Product.BKFRepair
                                         td.mStream.BaseStream.Position = newPoint;
                                         try
                                         {
-                                            BODataSetBlock ssetTemp = (BODataSetBlock)td.mStream.ReadDBLK1();
+                                            BODataSetBlock ssetTemp = (BODataSetBlock)td.mStream.ReadDBLKWithoutProgress();
                                             td.SSETList.Add(newPoint);
                                         }
                                         catch (Exception)
@@ -600,10 +600,10 @@ namespace PrinoVex.Product.BKFRepair
 			else 
 				pRootSection = new TapesSection("Recovered Tape",DataSetType.Root,0);
 
-			long temp_mscn_position = mStream.BaseStream.Position ;
+			long afterHeaderPosition = mStream.BaseStream.Position ;
 			ThreadData td = new ThreadData(TotalSize,mStream,SSETList);
-			mStream.BaseStream.Position = temp_mscn_position;
-			TotalDone = (ulong)temp_mscn_position;
+			mStream.BaseStream.Position = afterHeaderPosition;
+			TotalDone = (ulong)afterHeaderPosition;
 
 			DataSetBlockType firstBlock = DataSetBlockType.MTF_SSET , lastVolumeType = DataSetBlockType.MTF_SSET;
 
@@ -644,7 +644,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						FolderBlock ssetTemp = (FolderBlock)mStream.ReadDBLK1();
+						FolderBlock dirbTemp = (FolderBlock)mStream.ReadDBLKWithoutProgress();
 						ssetPointEtc = blockPoint;
 						lastVolumeType = DataSetBlockType.MTF_DIRB;
 						initialVolumeTypeFound = true;
@@ -660,7 +660,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						VolumeBlock ssetTemp = (VolumeBlock)mStream.ReadDBLK1();
+						VolumeBlock volbTemp = (VolumeBlock)mStream.ReadDBLKWithoutProgress();
 						if(blockPoint<ssetPointEtc)
 							lastVolumeType = DataSetBlockType.MTF_VOLB;
 						ssetPointEtc = Math.Min(ssetPointEtc,blockPoint);
@@ -677,7 +677,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						FileBlock ssetTemp = (FileBlock)mStream.ReadDBLK1();
+						FileBlock fileTemp = (FileBlock)mStream.ReadDBLKWithoutProgress();
 						if(blockPoint<ssetPointEtc)
 							lastVolumeType = DataSetBlockType.MTF_FILE;
 						ssetPointEtc = Math.Min(ssetPointEtc,blockPoint);
@@ -694,7 +694,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						BODataSetBlock ssetTemp = (BODataSetBlock)mStream.ReadDBLK1();
+						BODataSetBlock ssetTemp = (BODataSetBlock)mStream.ReadDBLKWithoutProgress();
 						if(blockPoint<ssetPointEtc)
 							lastVolumeType = DataSetBlockType.MTF_SSET;
 						ssetPointEtc = Math.Min(ssetPointEtc,blockPoint);
@@ -1159,7 +1159,7 @@ namespace PrinoVex.Product.BKFRepair
 			else 
 				pRootSection = new TapesSection("Recovered Tape",DataSetType.Root,0);
 
-			long temp_mscn_position = mStream.BaseStream.Position ;
+			long afterHeaderPosition = mStream.BaseStream.Position ;
 			if(AnalysingSet!=null)
 			{
 				this.AnalysingSet(true);
@@ -1177,8 +1177,8 @@ namespace PrinoVex.Product.BKFRepair
 			if(AnalysingSet!=null)
 				this.AnalysingSet(false);
 			
-			mStream.BaseStream.Position = temp_mscn_position;
-			TotalDone = (ulong)temp_mscn_position;
+			mStream.BaseStream.Position = afterHeaderPosition;
+			TotalDone = (ulong)afterHeaderPosition;
 
 			DataSetBlockType firstBlock = DataSetBlockType.MTF_SSET , lastVolumeType = DataSetBlockType.MTF_SSET;
 
@@ -1221,7 +1221,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						FolderBlock ssetTemp = (FolderBlock)mStream.ReadDBLK1();
+						FolderBlock dirbTemp = (FolderBlock)mStream.ReadDBLKWithoutProgress();
 						ssetPointEtc = blockPoint;
 						lastVolumeType = DataSetBlockType.MTF_DIRB;
 						initialVolumeTypeFound = true;
@@ -1237,7 +1237,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						VolumeBlock ssetTemp = (VolumeBlock)mStream.ReadDBLK1();
+						VolumeBlock volbTemp = (VolumeBlock)mStream.ReadDBLKWithoutProgress();
 						if(blockPoint<ssetPointEtc)
 							lastVolumeType = DataSetBlockType.MTF_VOLB;
 						ssetPointEtc = Math.Min(ssetPointEtc,blockPoint);
@@ -1254,7 +1254,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						FileBlock ssetTemp = (FileBlock)mStream.ReadDBLK1();
+						FileBlock fileTemp = (FileBlock)mStream.ReadDBLKWithoutProgress();
 						if(blockPoint<ssetPointEtc)
 							lastVolumeType = DataSetBlockType.MTF_FILE;
 						ssetPointEtc = Math.Min(ssetPointEtc,blockPoint);
@@ -1271,7 +1271,7 @@ namespace PrinoVex.Product.BKFRepair
 					mStream.BaseStream.Seek(-(subtractLength - blockPoint),SeekOrigin.Current);
 					try
 					{
-						BODataSetBlock ssetTemp = (BODataSetBlock)mStream.ReadDBLK1();
+						BODataSetBlock ssetTemp = (BODataSetBlock)mStream.ReadDBLKWithoutProgress();
 						if(blockPoint<ssetPointEtc)
 							lastVolumeType = DataSetBlockType.MTF_SSET;
 						ssetPointEtc = Math.Min(ssetPointEtc,blockPoint);

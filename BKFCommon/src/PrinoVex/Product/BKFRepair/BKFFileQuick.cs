@@ -22,7 +22,7 @@ namespace PrinoVex.Product.BKFRepair
     public class BKFFileQuick : BKFFile
     {
         public delegate void ProgressChange(int Progress, ulong TotalDone, ulong TotalSize);
-        private ProgressChange u;
+        private ProgressChange m_ProgressChange;
         public BKFFileQuick()
             : base()
         {
@@ -35,8 +35,8 @@ namespace PrinoVex.Product.BKFRepair
 
         public event ProgressChange OnProgressChange
         {
-            add { u += value; }
-            remove { u -= value; }
+            add { m_ProgressChange += value; }
+            remove { m_ProgressChange -= value; }
         }
 
 
@@ -218,8 +218,8 @@ namespace PrinoVex.Product.BKFRepair
                                     mLastPos = mStream.BaseStream.Position;
                                     TotalDone = (ulong)mStream.BaseStream.Position;
                                     iProgress = (int)(((float)mLastPos / ((float)mStream.BaseStream.Length)) * 100);
-                                    if (iProgress >= 0 && iProgress <= 100 && u != null)
-                                        u(iProgress, TotalDone, TotalSize);
+                                    if (iProgress >= 0 && iProgress <= 100 && m_ProgressChange != null)
+                                        m_ProgressChange(iProgress, TotalDone, TotalSize);
                                     if (StopLoading)
                                     {
                                         break;
@@ -238,8 +238,8 @@ namespace PrinoVex.Product.BKFRepair
                             break;
 
                         default:
-                            if (u != null)
-                                u(100, TotalDone, TotalSize);
+                            if (m_ProgressChange != null)
+                                m_ProgressChange(100, TotalDone, TotalSize);
                             StopLoading = true;
                             break;
                     }
@@ -249,8 +249,8 @@ namespace PrinoVex.Product.BKFRepair
                     TotalDone = (ulong)mStream.BaseStream.Position;
                     iProgress = (int) (((float) mLastPos/((float) mStream.BaseStream.Length))*100);
                     WriteLog(mStream.BaseStream.Position.ToString() +","+ nextSetType +"=="+ iProgress);
-                    if (iProgress >= 0 && iProgress <= 100 && u != null)
-                        u(iProgress, TotalDone, TotalSize);
+                    if (iProgress >= 0 && iProgress <= 100 && m_ProgressChange != null)
+                        m_ProgressChange(iProgress, TotalDone, TotalSize);
 
 
                     if (PartialScanValue > 0 && iProgress >= PartialScanValue)

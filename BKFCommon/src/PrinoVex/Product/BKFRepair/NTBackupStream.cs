@@ -33,7 +33,7 @@ namespace PrinoVex.Product.BKFRepair
         /// </summary>
         public TapeBlockData ReadDBLK()
         {
-            TapeBlockData block = ReadDBLK1();
+            TapeBlockData block = ReadDBLKWithoutProgress();
             int percent = (int)(BaseStream.Position * 100 / Math.Max(1L, BaseStream.Length));
             if (percent != m_LastPercent && percent >= 0 && percent <= 100)
             {
@@ -50,7 +50,7 @@ namespace PrinoVex.Product.BKFRepair
         /// Reads the DBLK at the current position with its streams, leaving the position at the
         /// next DBLK. Data that is no DBLK is skipped up to the next Format Logical Block.
         /// </summary>
-        public TapeBlockData ReadDBLK1()
+        public TapeBlockData ReadDBLKWithoutProgress()
         {
             long start = BaseStream.Position;
             switch (PeekNextBlockType())

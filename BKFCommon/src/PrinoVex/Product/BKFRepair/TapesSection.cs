@@ -87,7 +87,7 @@ namespace PrinoVex.Product.BKFRepair
             if (section.Processed)
                 return;
             bkf.Stream.BaseStream.Position = section.Position;
-            FileBlock block = bkf.Stream.ReadDBLK1() as FileBlock;
+            FileBlock block = bkf.Stream.ReadDBLKWithoutProgress() as FileBlock;
             if (block == null)
                 return;
             block.SaveData(bkf.Stream, targetPath, section.Name, FileSave);

@@ -373,8 +373,8 @@ namespace PrinoVex.Product.BKFRepair
 
         public event MoveProgBar MoveProgbar
         {
-            add { p += value; }
-            remove { p -= value; }
+            add { m_MoveProgBar += value; }
+            remove { m_MoveProgBar -= value; }
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]

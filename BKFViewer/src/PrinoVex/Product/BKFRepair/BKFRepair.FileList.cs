@@ -70,15 +70,15 @@ namespace PrinoVex.Product.BKFRepair
                             }
                             else
                             {
-                                string[] parmyachedPath = item.Split(new char[] { '/' });
-                                string pureSelectedpath = parmyachedPath[parmyachedPath.Length - 1];
-                                destinationPath = fb.SelectedPath + "\\" + Path.GetFileName(pureSelectedpath);
-                                int tempFileblk = 0;
+                                string[] pathParts = item.Split(new char[] { '/' });
+                                string entryName = pathParts[pathParts.Length - 1];
+                                destinationPath = fb.SelectedPath + "\\" + Path.GetFileName(entryName);
+                                int copyNumber = 0;
                                 while (File.Exists(destinationPath))
                                 {
-                                    string temprSve = fb.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(pureSelectedpath) + "(" + tempFileblk + ")" + Path.GetExtension(pureSelectedpath);
-                                    destinationPath = temprSve;
-                                    tempFileblk++;
+                                    string numberedPath = fb.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(entryName) + "(" + copyNumber + ")" + Path.GetExtension(entryName);
+                                    destinationPath = numberedPath;
+                                    copyNumber++;
                                 }
 
                                 totalCount++;
@@ -96,9 +96,9 @@ namespace PrinoVex.Product.BKFRepair
                                             if (fileData != null)
                                                 file1.Write(fileData, 0, fileData.Length);
                                         savedFileCount++;
-                                        float value2 = ((float)savedFileCount / (float)SelectedItem.Count) * 100;
-                                        if (file.PercentDone != null && value2 <= 100)
-                                            file.PercentDone((int)value2, (ulong)savedFileCount, (ulong)SelectedItem.Count);
+                                        float percent = ((float)savedFileCount / (float)SelectedItem.Count) * 100;
+                                        if (file.PercentDone != null && percent <= 100)
+                                            file.PercentDone((int)percent, (ulong)savedFileCount, (ulong)SelectedItem.Count);
                                         file.FileCount(savedFileCount);
                                         file.FileSave(destinationPath);
                                         progressForm.sysLabelPath.Text = destinationPath;

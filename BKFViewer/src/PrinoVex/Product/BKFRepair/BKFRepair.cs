@@ -82,7 +82,7 @@ namespace PrinoVex.Product.BKFRepair
 
         //For storing the row of file selected for getting chunks.
         private DataRow fileRow = null;
-        BKFRepair.MoveProgBar p = null;
+        BKFRepair.MoveProgBar m_MoveProgBar = null;
         static int checkCnt = 0;
 
 
