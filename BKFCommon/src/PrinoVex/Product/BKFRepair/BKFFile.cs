@@ -181,7 +181,7 @@ namespace PrinoVex.Product.BKFRepair
                                         uint leng = td.mStream.ReadUInt32();
                                         td.mStream.BaseStream.Seek(4, SeekOrigin.Current);
                                         uint ww = td.mStream.ReadUInt32();
-                                        if (leng == 0 || leng == 1145131091 || ww == 0 || ww == 1145131091)
+                                        if (leng == 0 || leng == (uint)StreamType.SPAD || ww == 0 || ww == (uint)StreamType.SPAD)
                                         {
                                             td.mStream.BaseStream.Position = newPoint_if1;
                                             try
@@ -236,7 +236,7 @@ namespace PrinoVex.Product.BKFRepair
                                     uint leng = td.mStream.ReadUInt32();
                                     td.mStream.BaseStream.Seek(4, SeekOrigin.Current);
                                     uint ww = td.mStream.ReadUInt32();
-                                    if (leng == 0 || leng == 1145131091 || ww == 0 || ww == 1145131091)
+                                    if (leng == 0 || leng == (uint)StreamType.SPAD || ww == 0 || ww == (uint)StreamType.SPAD)
                                     {
                                         td.mStream.BaseStream.Position = newPoint;
                                         try

@@ -81,7 +81,7 @@ namespace PrinoVex.Product.BKFRepair
                 this.Reserved5 = Reader.ReadByte();
                 this.HeaderChecksum = Reader.ReadUInt16();
                 UInt64 MaxDisplayableSize = (UInt64)(4L * 1024 * 1024); //Mb
-                if ((DisplayableSize > 9223372036854775807)
+                if ((DisplayableSize > long.MaxValue)
                     || (DisplayableSize > (MaxDisplayableSize * 1024 * 1024)))
                     DisplayableSize = 0; // check valid displayble size
             }
