@@ -120,7 +120,6 @@ namespace PrinoVex.Zip
             {
                 ZipFileEntry zipEntry = FileEntries[fileName] as ZipFileEntry;
 
-                String sPhName = null;
                 long FreeBytesAvailable = 0;
 
 
@@ -186,10 +185,6 @@ namespace PrinoVex.Zip
             FileStream zipFile = null;
             BinaryReader zipFileReader = null;
 
-            long filePosition = 0;
-            ArrayList centralHeader = null;
-            ZipFileEntry zipfileEntry = null;
-
             try
             {
                 zipFile = new FileStream(FileName, FileMode.Open);
@@ -233,7 +228,6 @@ namespace PrinoVex.Zip
                         {
                             zipEntry.FileName = @"Temp\" + zipEntry.FileName;
                         }
-                        String finalFileName = null;
                         if (zipEntry.FileName.Contains("/"))
                         {
                             zipEntry.FileName = zipEntry.FileName.Replace(@"/", @"\");
@@ -593,7 +587,6 @@ namespace PrinoVex.Zip
 
                         if (!zipEntry.FileName.Contains(@"\"))
                         {
-                            String finalFileName = null;
                             if (zipEntry.FileName.Contains("/"))
                             {
                                 zipEntry.FileName = zipEntry.FileName.Replace(@"/", @"\");

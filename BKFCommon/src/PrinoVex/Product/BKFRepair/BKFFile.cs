@@ -279,7 +279,6 @@ namespace PrinoVex.Product.BKFRepair
 		public TapesSection ReadPartialBKFFile(int p_RangeFrom, int p_RangeTo)
 		{
 			int ProgressAmt = 0;
-			ThreadData td=null;
 			ulong tempTotalDone = 0;
 			if(p_RangeFrom>=0 && p_RangeTo > 0 && p_RangeFrom < p_RangeTo)
 			{
@@ -369,9 +368,8 @@ namespace PrinoVex.Product.BKFRepair
 								}
 								if ((fBlock.DIRBAttributes & EDIRBAttributes.DIRB_PATH_IN_STREAM_BIT) != 0)
 								{
-									foreach(NTBackupDataStream temp in fBlock.Streams)
+									foreach(NTBackupDataStream ofBlock in fBlock.Streams)
 									{
-										NTBackupDataStream ofBlock = (NTBackupDataStream)temp;
 										if(ofBlock.Header.StreamID == "PNAM")
 										{
 											if (fBlock.StringType == StringCodeType.ANSI)
@@ -453,9 +451,8 @@ namespace PrinoVex.Product.BKFRepair
 								}
 								if ((fBlock.FileAttributes & EFileAttributes.FILE_NAME_IN_STREAM_BIT) != 0)
 								{
-									foreach(NTBackupDataStream temp in fBlock.Streams)
+									foreach(NTBackupDataStream ofBlock in fBlock.Streams)
 									{
-										NTBackupDataStream ofBlock = (NTBackupDataStream)temp;
 										if(ofBlock.Header.StreamID == "FNAM")
 										{
 											if (fBlock.StringType == StringCodeType.ANSI)
@@ -601,7 +598,6 @@ namespace PrinoVex.Product.BKFRepair
 				pRootSection = new TapesSection("Recovered Tape",DataSetType.Root,0);
 
 			long afterHeaderPosition = mStream.BaseStream.Position ;
-			ThreadData td = new ThreadData(TotalSize,mStream,SSETList);
 			mStream.BaseStream.Position = afterHeaderPosition;
 			TotalDone = (ulong)afterHeaderPosition;
 
@@ -616,7 +612,6 @@ namespace PrinoVex.Product.BKFRepair
 			SSETList.Add(TotalSize);
 			lastVolumeType = DataSetBlockType.MTF_SSET;
 			bool initialVolumeTypeFound = false;
-			int list_iterator = 0;
 			mStream.BaseStream.Seek(0,SeekOrigin.Begin);
 			while(TotalDone< TotalSize && mStream.BaseStream.Position < mStream.BaseStream.Length)
 			{
@@ -716,7 +711,6 @@ namespace PrinoVex.Product.BKFRepair
 					break;
 				}
 			}
-			int it_above_1000000 = 0;
 
 			while (TotalDone < TotalSize && !GlobalData.StopProcessing)
 			{
@@ -825,9 +819,8 @@ namespace PrinoVex.Product.BKFRepair
 										if(this.VolumeCountChange!=null)
 											this.VolumeCountChange(this.VolumeCount,tst);
 									}
-									foreach(NTBackupDataStream temp in fBlock.Streams)
+									foreach(NTBackupDataStream ofBlock in fBlock.Streams)
 									{
-										NTBackupDataStream ofBlock = (NTBackupDataStream)temp;
 										if(ofBlock.Header.StreamID == "PNAM")
 										{
 											if (fBlock.StringType == StringCodeType.ANSI)
@@ -937,9 +930,8 @@ namespace PrinoVex.Product.BKFRepair
 										if(this.FolderCountChange!=null && pFolderSection!=null)
 											this.FolderCountChange(this.FolderCount,pFolderSection);
 									}
-									foreach(NTBackupDataStream temp in fBlock1.Streams)
+									foreach(NTBackupDataStream ofBlock in fBlock1.Streams)
 									{
-										NTBackupDataStream ofBlock = (NTBackupDataStream)temp;
 										if(ofBlock.Header.StreamID == "FNAM")
 										{
 											if (fBlock1.StringType == StringCodeType.ANSI)
@@ -1415,9 +1407,8 @@ namespace PrinoVex.Product.BKFRepair
 									}
 									if ((fBlock.DIRBAttributes & EDIRBAttributes.DIRB_PATH_IN_STREAM_BIT) != 0)
 									{
-										foreach(NTBackupDataStream temp in fBlock.Streams)
+										foreach(NTBackupDataStream ofBlock in fBlock.Streams)
 										{
-											NTBackupDataStream ofBlock = (NTBackupDataStream)temp;
 											if(ofBlock.Header.StreamID == "PNAM")
 											{
 												if (fBlock.StringType == StringCodeType.ANSI)
@@ -1499,9 +1490,8 @@ namespace PrinoVex.Product.BKFRepair
 									}
 									if ((fBlock1.FileAttributes & EFileAttributes.FILE_NAME_IN_STREAM_BIT) != 0)
 									{
-										foreach(NTBackupDataStream temp in fBlock1.Streams)
+										foreach(NTBackupDataStream ofBlock in fBlock1.Streams)
 										{
-											NTBackupDataStream ofBlock = (NTBackupDataStream)temp;
 											if(ofBlock.Header.StreamID == "FNAM")
 											{
 												if (fBlock1.StringType == StringCodeType.ANSI)

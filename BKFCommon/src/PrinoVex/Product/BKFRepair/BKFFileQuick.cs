@@ -106,9 +106,8 @@ namespace PrinoVex.Product.BKFRepair
                             FolderBlock fb = (FolderBlock)blk;
                             if ((fb.DIRBAttributes & EDIRBAttributes.DIRB_PATH_IN_STREAM_BIT) != 0)
                             {
-                                foreach (NTBackupDataStream strm in fb.Streams)
+                                foreach (NTBackupDataStream ss in fb.Streams)
                                 {
-                                    NTBackupDataStream ss = strm;
                                     if (ss.Header.StreamID == "PNAM")
                                     {
                                         if (fb.StringType == StringCodeType.ANSI)
@@ -162,9 +161,8 @@ namespace PrinoVex.Product.BKFRepair
                             }
                             if ((fileblock1.FileAttributes & EFileAttributes.FILE_NAME_IN_STREAM_BIT) != 0)
                             {
-                                foreach (NTBackupDataStream strm in fileblock1.Streams)
+                                foreach (NTBackupDataStream ss in fileblock1.Streams)
                                 {
-                                    NTBackupDataStream ss = strm;
                                     WriteLog(ss.Header.StreamID);
                                     if (ss.Header.StreamID == "FNAM")
                                     {

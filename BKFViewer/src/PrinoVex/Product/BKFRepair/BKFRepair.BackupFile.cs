@@ -104,13 +104,10 @@ namespace PrinoVex.Product.BKFRepair
                 if (!QuickLoad)
                     msBkUpFile.QuickLoad = false;
 
-                Stopwatch sw = new Stopwatch();
-                sw.Start();
                 if (QuickLoad)
                     msBkUpNode = msBkUpFile.ReadBKFFile();
                 else
                     msBkUpNode = msBkUpFile.ReadBKFFileDeepScan();
-                sw.Stop();
             }
             catch (Exception ex)
             {
@@ -604,8 +601,6 @@ namespace PrinoVex.Product.BKFRepair
                     lblSelectedPath.Text = "Selected Path:";
                     lblPath.Text = "";
                     FileBrowser.Navigate("about:blank");
-                    string strAssemblyVal = Assembly.GetExecutingAssembly().Location;
-                    strAssemblyVal = Path.GetDirectoryName(strAssemblyVal);
                     Application.DoEvents();
                 }
                 catch (Exception ex)

@@ -438,7 +438,6 @@ namespace PrinoVex.Product.BKFRepair
                     enableButtons();
                     return;
                 }
-                string saveToPath = null;
                 byte[] buffer = null;
                 this.Enabled = false;
                 if (m_DataGridFlag)
@@ -517,7 +516,6 @@ namespace PrinoVex.Product.BKFRepair
                             GlobalData.ExtractFlag = false;
                             return;
                         }
-                        string currentPath = null;
                         th.Join();
                         foreach (string str in ItemList)
                         {
@@ -673,7 +671,7 @@ namespace PrinoVex.Product.BKFRepair
                         this.Enabled = true;
                         return;
                     }
-                    TreeNode selectedNode = tvBackupFolderHierarchy.Nodes[0] as TreeNode;
+                    TreeNode selectedNode = tvBackupFolderHierarchy.Nodes[0];
                     if (selectedNode.FirstNode == null)
                     {
                         PrinoVex.Gadgets.Util.ShowAlert(Message.CAPTION, "The Folder does not have any Content.");

@@ -18,7 +18,6 @@ namespace PrinoVex.Product.BKFRepair
         {
             try
             {
-                string saveLocation = null;
                 
                 ScanProgressForm progressForm = new ScanProgressForm();
                 progressForm.Text = "Extracting";
@@ -28,7 +27,6 @@ namespace PrinoVex.Product.BKFRepair
                 byte[] fileData = null;
                 int savedFileCount = 0;
                 int totalCount = 0;
-                string savetofileName = null;
                 GlobalData.StopProcessing = false;
                 file.StopLoading = false;
                 #region Load all the data grid.
@@ -76,8 +74,7 @@ namespace PrinoVex.Product.BKFRepair
                                 int copyNumber = 0;
                                 while (File.Exists(destinationPath))
                                 {
-                                    string numberedPath = fb.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(entryName) + "(" + copyNumber + ")" + Path.GetExtension(entryName);
-                                    destinationPath = numberedPath;
+                                    destinationPath = fb.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(entryName) + "(" + copyNumber + ")" + Path.GetExtension(entryName);
                                     copyNumber++;
                                 }
 
@@ -171,7 +168,7 @@ namespace PrinoVex.Product.BKFRepair
                         if (m_namesofFile[j].Contains(share))
                         {
 
-                            string path1 = (string)m_namesofFile[j];
+                            string path1 = m_namesofFile[j];
                             if (!ItemList.Contains(path1))
                                 ItemList.Add(path1);
                         }
@@ -205,8 +202,6 @@ namespace PrinoVex.Product.BKFRepair
                     FileGridView.VirtualMode = false;
                     FileGridView.CellValueNeeded -= new DataGridViewCellValueEventHandler(FileGridView_CellValueNeeded);
                 }
-                string currentLocation = Assembly.GetExecutingAssembly().Location;
-                currentLocation = Path.GetDirectoryName(currentLocation);
                 Application.DoEvents();
 
                 if (checkCnt == 0)
@@ -226,7 +221,6 @@ namespace PrinoVex.Product.BKFRepair
                 TreeNode selectedNode = null;
                 TapesSection selNodeData = null;
                 GroupBox_FileView.Text = "";
-                int fileCount = 0;
                 lblSelectedPath.Visible = true;
                 lblSelectedPath.Text = "Selected Path:";
                 senderTreeView = sender as TreeView;
@@ -364,7 +358,6 @@ namespace PrinoVex.Product.BKFRepair
                 foreach (string str in file.FileEntries.Keys)
                 {
                     PrinoVex.Zip.ZipFileEntry zfe = file.FileEntries[str] as PrinoVex.Zip.ZipFileEntry;
-                    string crp = zfe.CompressRatio.ToString();
                     pat = Path.GetDirectoryName(str);
                     if (pat == p_strpath)
                     {
@@ -392,7 +385,6 @@ namespace PrinoVex.Product.BKFRepair
             foreach (string str in file.FileEntries.Keys)
             {
                 PrinoVex.Zip.ZipFileEntry zfe = file.FileEntries[str] as PrinoVex.Zip.ZipFileEntry;
-                string crp = zfe.CompressRatio.ToString();
                 string  pat = Path.GetDirectoryName(str);
                 if (pat == p_strpath)
                 {
@@ -634,7 +626,6 @@ namespace PrinoVex.Product.BKFRepair
         private string getFileExtension(string fileName, out Icon icon)
         {
             IntPtr handle;
-            IntPtr retHandle;
             SHFILEINFO shinfo = new SHFILEINFO();
             string extension = null;
             try
@@ -667,7 +658,6 @@ namespace PrinoVex.Product.BKFRepair
             }
             try
             {
-                bool en = false;
                 icon = Icon.FromHandle(shinfo.hIcon);
             }
             catch
@@ -807,8 +797,6 @@ namespace PrinoVex.Product.BKFRepair
             try
             {
                 lblPath.Text = "";
-                string currlocation = Assembly.GetExecutingAssembly().Location;
-                currlocation = System.IO.Path.GetDirectoryName(currlocation);
 
                 if (m_IsDemoVersion)
                 {

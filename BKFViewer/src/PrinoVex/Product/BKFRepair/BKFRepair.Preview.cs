@@ -37,8 +37,6 @@ namespace PrinoVex.Product.BKFRepair
 					}
 				}
                 if (e.ColumnIndex != 0 || GlobalData.ExtractFlag) this.FileGridView[e.ColumnIndex, e.RowIndex].ReadOnly = true;
-				string CurrentDir = Assembly.GetExecutingAssembly().Location;
-				CurrentDir = Path.GetDirectoryName(CurrentDir);
 				Application.DoEvents();
 				if (!this.m_DataGridFlag)
 				{
@@ -100,7 +98,7 @@ namespace PrinoVex.Product.BKFRepair
 
 									// read the content
 									source = new FileStream(SourcePath, FileMode.Open, FileAccess.ReadWrite);
-									byte[] oldContent = new byte[(long)GlobalData.CompressedBytes];
+									byte[] oldContent = new byte[GlobalData.CompressedBytes];
 									source.Read(oldContent, 0, (int)source.Length);
 									source.Flush();
 									source.Close();
@@ -266,7 +264,6 @@ namespace PrinoVex.Product.BKFRepair
                     {
                         Directory.CreateDirectory(TempPath);
                     }
-                    string[] _files = System.IO.Directory.GetFiles(TempPath);
                     if (!IsInsideFolder(TempPath, TempPath + "\\" + File_Name))
                         throw new IOException("The file name points outside the preview folder: " + File_Name);
                     TempPath = TempPath + "\\" + File_Name;
@@ -299,7 +296,6 @@ namespace PrinoVex.Product.BKFRepair
                         out1.Close();
                         FileBrowser.Navigate(TempPath);
                         Application.DoEvents();
-                        _files = null;
                     }
                 }
                 else

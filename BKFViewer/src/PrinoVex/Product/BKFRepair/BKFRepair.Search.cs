@@ -145,8 +145,6 @@ namespace PrinoVex.Product.BKFRepair
             btnSearch.Enabled = false;
             FileGridView.VirtualMode = false;
             GlobalData.SearchFlag = true;
-            String AssemblyLocation = Assembly.GetExecutingAssembly().Location;
-            AssemblyLocation = Path.GetDirectoryName(AssemblyLocation);
             
 
             FileGridView.DataSource = null;
@@ -459,7 +457,6 @@ namespace PrinoVex.Product.BKFRepair
 
         private void SaveAsBKF_Click(object sender, EventArgs e)
         {
-            string FilePath = null;
             SaveFileDialog savedialog = null;
 
             try

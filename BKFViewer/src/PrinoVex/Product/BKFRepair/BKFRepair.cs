@@ -290,15 +290,6 @@ namespace PrinoVex.Product.BKFRepair
                 toolStripSeparator_Buy.Visible = true;
                 toolStripMenuItem_Buy.Visible = false;
             }
-            string startupPath = System.IO.Directory.GetCurrentDirectory();
-            if (startupPath.EndsWith("\\"))
-            {
-                startupPath = startupPath.TrimEnd('\\');
-            }
-
-            startupPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-
-            startupPath = System.IO.Path.GetDirectoryName(startupPath);
 
             HeaderText = this.Text;
             tvBackupFolderHierarchy.AfterCheck += new TreeViewEventHandler(tvBackupFolderHierarchy_AfterCheck);
@@ -391,15 +382,6 @@ namespace PrinoVex.Product.BKFRepair
                 toolStripSeparator_Buy.Visible = false;
                 toolStripMenuItem_Buy.Visible = false;
             }
-            string startupPath = System.IO.Directory.GetCurrentDirectory();
-            if (startupPath.EndsWith("\\"))
-            {
-                startupPath = startupPath.TrimEnd('\\');
-            }
-
-            startupPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-
-            startupPath = System.IO.Path.GetDirectoryName(startupPath);
 
             HeaderText = this.Text;
             tvBackupFolderHierarchy.AfterCheck += new TreeViewEventHandler(tvBackupFolderHierarchy_AfterCheck);
