@@ -443,7 +443,7 @@ namespace PrinoVex.Product.BKFRepair
                 if (m_DataGridFlag)
                 {
                     ScanProgressForm statusForm = new ScanProgressForm();
-                    Thread th = new Thread(new ParameterizedThreadStart(AssignTheValues));
+                    Thread th = new Thread(new ParameterizedThreadStart(CollectSelectedEntries));
                     th.Start(statusForm);
                     float progress = 0;
                     statusForm.SourceValue.Text = m_BkfFileName;

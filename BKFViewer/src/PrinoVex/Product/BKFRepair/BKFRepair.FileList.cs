@@ -21,7 +21,7 @@ namespace PrinoVex.Product.BKFRepair
                 
                 ScanProgressForm progressForm = new ScanProgressForm();
                 progressForm.Text = "Extracting";
-                Thread ExtractThread = new Thread(AssignTheValues);
+                Thread ExtractThread = new Thread(CollectSelectedEntries);
                 ExtractThread.Start(progressForm);
 
                 byte[] fileData = null;
@@ -155,7 +155,7 @@ namespace PrinoVex.Product.BKFRepair
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void AssignTheValues(object threadData)
+        private void CollectSelectedEntries(object threadData)
         {
             string share = null;
             for (int i = 0; i < SelectedItem.Count; i++)
